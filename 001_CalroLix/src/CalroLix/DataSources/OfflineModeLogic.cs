@@ -1,0 +1,9 @@
+namespace CalroLix.DataSources
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class OfflineModeLogic
+    {
+	}
+}

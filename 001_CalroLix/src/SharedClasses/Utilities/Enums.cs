@@ -1,0 +1,16 @@
+namespace SharedClasses.Utilities
+{
+    public class Enums
+    {
+        /// <summary>
+        /// The numeric values are fixed and the names are used as they stand.
+        /// </summary>
+        public enum Sync
+        {
+            Na = 0,
+            Started = 1,
+            Completed = 2,
+            RefreshData = 3,
+        }
+    }
+}
