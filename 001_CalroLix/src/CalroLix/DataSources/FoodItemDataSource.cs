@@ -9,7 +9,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Text;
-using CalroLix.Views.LocalizedResources;
 
 namespace CalroLix.DataSources
 {

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using SharedClasses.Utilities;
 
 namespace CalroLix.DataSources
 {

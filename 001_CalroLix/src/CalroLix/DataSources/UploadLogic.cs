@@ -7,7 +7,6 @@ using SharedClasses.DataSources;
 using SharedClasses.Model;
 using SharedClasses.Utilities;
 using Microsoft.Extensions.DependencyInjection;
-using SharedClasses.Interfaces;
 
 
 namespace CalroLix.DataSources

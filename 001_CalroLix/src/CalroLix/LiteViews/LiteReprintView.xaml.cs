@@ -4,7 +4,6 @@ using System;
 using CalroLix.Interfaces;
 using SharedClasses.ViewModel;
 using SharedClasses.Utilities;
-using CalroLix.Public;
 
 namespace CalroLix.LiteViews
 {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using CalroLix.Pages.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CalroLix.Properties;

@@ -1,4 +1,3 @@
-using SharedClasses.Utils;
 using SharedClasses.ViewModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;

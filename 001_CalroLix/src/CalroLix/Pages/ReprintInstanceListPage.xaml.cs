@@ -2,7 +2,7 @@ using CalroLix.ViewModel;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static CalroLix.SharedClasses.Utilities;
+using SharedClasses.Utilities;
 
 namespace CalroLix.Pages
 {

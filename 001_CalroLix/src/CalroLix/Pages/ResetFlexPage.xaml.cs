@@ -1,7 +1,5 @@
 using CalroLix.Properties;
-using SharedClasses.LocalDB;
 using SharedClasses.Model;
-using SharedClasses.Service;
 using SharedClasses.ViewModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;

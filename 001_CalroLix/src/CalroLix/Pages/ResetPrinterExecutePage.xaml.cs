@@ -1,7 +1,4 @@
 using Microsoft.Extensions.DependencyInjection;
-using CalroLix.Events.Navigation;
-using CalroLix.Services.Navigation;
-using CalroLix.Services.SQLite;
 using CalroLix.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,3 @@
-using FFImageLoading.Forms;
-using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

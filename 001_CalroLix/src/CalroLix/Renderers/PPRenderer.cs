@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
-using static SharedClasses.Utilities.Settings;
 
 namespace CalroLix.Renderers
 {

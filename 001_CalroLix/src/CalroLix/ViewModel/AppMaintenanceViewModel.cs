@@ -31,7 +31,7 @@ namespace CalroLix.ViewModel
                 // ConfigureAwait(false) lets the continuation run off the UI thread; nothing after
                 // it touches the UI.
                 await NavService
-                    .ModelPushAsync<ResetFlexPage, ResetFlexViewModel>()
+                    .ModelPushAsync<ResetFlexPage, ResetFlexViewModel>(null, false)
                     .ConfigureAwait(false);
             });
         }

@@ -359,13 +359,13 @@ namespace SharedClasses.DataSources
             return tabInfo;
         }
 
-        public async Task<int> ExecuteAsync(string query)
+        public async Task<int> ExecuteAsync(string query, params object[] args)
         {
             await _semaphoreExecute.WaitAsync();
             SQLiteAsyncConnection connection = new SQLiteAsyncConnection(databasePath: DBConnections.DbPath);
             try
             {
-                return await connection.ExecuteAsync(query);
+                return await connection.ExecuteAsync(query, args);
             }
             catch (SQLiteException)
             {

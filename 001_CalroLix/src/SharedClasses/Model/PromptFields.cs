@@ -1,4 +1,3 @@
-using CalroLix.Abstraction; 
 using CalroLix.Utilities;
 using Xamarin.Forms;
 using SharedClasses.UIModel;

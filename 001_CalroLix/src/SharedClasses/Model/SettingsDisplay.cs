@@ -1,4 +1,3 @@
-using SharedClasses.UI.Resx;
 
 namespace SharedClasses.Model
 {

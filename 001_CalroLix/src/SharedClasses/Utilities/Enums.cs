@@ -12,5 +12,14 @@ namespace SharedClasses.Utilities
             Completed = 2,
             RefreshData = 3,
         }
+
+        /// <summary>
+        /// Which description a list shows; the value is the stored "DescriptionToggle" preference.
+        /// </summary>
+        public enum DescriptionSelected
+        {
+            Primary = 0,
+            Secondary = 1,
+        }
     }
 }

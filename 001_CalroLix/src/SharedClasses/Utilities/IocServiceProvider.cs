@@ -5,11 +5,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Polly;
 using Polly.Extensions.Http;
 using SharedClasses.RestLayer;
-using SharedClasses.RestLayer.Interfaces;
 using SharedClasses.Services;
 using CalroLix.Interfaces;
-using SharedClasses.Services.Interfaces;
-using CalroLix.CustomViews;
 
 namespace SharedClasses.Utilities
 {

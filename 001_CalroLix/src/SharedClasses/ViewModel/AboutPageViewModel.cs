@@ -1,6 +1,5 @@
 using CalroLix.DataSources;
 using CalroLix.Properties;
-using CalroLix.TemplateManagement;
 using SharedClasses.DataSources;
 using SharedClasses.Model;
 using System;
@@ -8,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using SharedClasses.Utilities;
 
 namespace SharedClasses.ViewModel
 {

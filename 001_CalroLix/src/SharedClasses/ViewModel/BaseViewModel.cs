@@ -12,7 +12,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Microsoft.Extensions.DependencyInjection;
-using SharedClasses.Utilities.Enums;
+using static SharedClasses.Utilities.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

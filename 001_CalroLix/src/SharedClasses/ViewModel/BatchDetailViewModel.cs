@@ -1,4 +1,3 @@
-using SharedClasses.Controls;
 using SharedClasses.CustomControls;
 using SharedClasses.DataSources;
 using SharedClasses.Model;
@@ -22,6 +21,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using CalroLix;
 
 namespace SharedClasses.ViewModel
 {
@@ -142,6 +142,9 @@ namespace SharedClasses.ViewModel
             get => _batchFoodItemList;
             set => SetProperty(ref _batchFoodItemList, value);
         }
+
+        /// <summary>True when the batch has no food items; raised by name when a load finds none.</summary>
+        public bool ZeroBatchFoodItemList => BatchFoodItemList == null || !BatchFoodItemList.Any();
 
         private ObservableCollection<LabelTemplate> _labelTemplates;
         public ObservableCollection<LabelTemplate> LabelTemplates
@@ -297,7 +300,7 @@ namespace SharedClasses.ViewModel
             {
                 if (LabelTemplates == null || isRefreshData)
                 {
-                    List<LabelTemplate> tmp = _labelTemplateDataSource.Value.GetAllLabelTemplates(appSettingTemplates: true);
+                    List<LabelTemplate> tmp = _labelTemplateDataSource.Value.GetAllLabelTemplates(executeChild: true);
                     LabelTemplates = new ObservableCollection<LabelTemplate>(tmp);
                 }
                 UpdateSelectedTemplate();

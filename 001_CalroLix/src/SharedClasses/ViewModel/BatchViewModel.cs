@@ -1,4 +1,3 @@
-using Microsoft.AppCenter.Crashes;
 using CalroLix.DataSources;
 using CalroLix.Interfaces;
 using CalroLix.Pages;

@@ -6,8 +6,6 @@ using CalroLix.Pages;
 using CalroLix.Properties;
 using SharedClasses.CustomControls;
 using SharedClasses.Model;
-using SharedClasses.Resources.FontAwesome;
-using SharedClasses.ResXLocale;
 using SharedClasses.Services;
 using SharedClasses.Utilities;
 using SkiaSharp;
@@ -20,6 +18,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using SharedClasses.DataSource;
 
 namespace SharedClasses.ViewModel
 {
@@ -265,7 +264,7 @@ namespace SharedClasses.ViewModel
                         switch ((Utilities.MediaType)GetSelectedMediaType.MediaTypeId)
                         {
                             case Utilities.MediaType.DuraLabel:
-                            case Utilities.MediaType.ColdTempRemovable:
+                            case Utilities.MediaType.ColdTempSupeRemovable:
                             case Utilities.MediaType.Dissolvable:
                                 MinDarkness = 1;
                                 MaxDarkness = 11;
@@ -300,7 +299,7 @@ namespace SharedClasses.ViewModel
                         MediaDarkness = darknessDefault;
                         break;
                     case Utilities.MediaType.Dissolvable:
-                    case Utilities.MediaType.ColdTempRemovable:
+                    case Utilities.MediaType.ColdTempSupeRemovable:
                         MediaDarkness = darknessDefault;
                         break;
                 }
@@ -538,7 +537,7 @@ namespace SharedClasses.ViewModel
                 }
 
                 await DependencyService.Get<IBluetoothCall>()
-                   .Print(dispFinalImgStr, SelectedPrinterSetup, filamentCutSettings: false).ConfigureAwait(false);
+                   .Print(dispFinalImgStr, SelectedPrinterSetup, isBatch: false).ConfigureAwait(false);
 
             }
             catch (IOException e)

@@ -101,7 +101,7 @@ namespace SharedClasses.ViewModel
             else
             {
                 AppSettings.NavArg = currentPrinter;
-                await this.NavService.NavigateTo<EditPrinterViewModel, PrinterSetup>().ConfigureAwait(false);
+                await this.NavService.NavigateTo<EditPrinterViewModel, PrinterSetup>(currentPrinter).ConfigureAwait(false);
             }
         }
 

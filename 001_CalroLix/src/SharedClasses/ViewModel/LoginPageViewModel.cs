@@ -13,9 +13,7 @@ using CalroLix.Properties;
 using System.Collections.Generic;
 using Microsoft.Extensions.DependencyInjection;
 using SharedClasses.CustomControls;
-using SharedClasses.DB;
 using System.Linq;
-using SharedClasses.FlexService;
 using SharedClasses.DataSources;
 using Properties = CalroLix.Properties;
 

@@ -1,7 +1,6 @@
 using CalroLix.DataSources;
 using CalroLix.Interfaces;
 using CalroLix.Pages;
-using CalroLix.TemplateManagement;
 using SharedClasses.DataSources;
 using SharedClasses.Model;
 using SharedClasses.Utilities;

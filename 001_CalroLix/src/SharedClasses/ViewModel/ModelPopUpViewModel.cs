@@ -112,7 +112,7 @@ namespace SharedClasses.ViewModel
                     // linked printer list goes on at once.
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        _ = await NavService.AlertDialogAsync(string.Format(CultureInfo.CurrentCulture, AppResources.Unable_Delete_printer), AppResources.Alert_Txt, AppResources.Ok_Txt).ConfigureAwait(false);
+                        await NavService.AlertDialogAsync(string.Format(CultureInfo.CurrentCulture, AppResources.Unable_Delete_printer), AppResources.Alert_Txt, AppResources.Ok_Txt).ConfigureAwait(false);
                     });
                 }
                 await NavService.NavigateTo<LinkedPrinterViewModel>();

@@ -1,4 +1,3 @@
-using CalroLix.AttributeTags;
 using CalroLix.DataSources;
 using CalroLix.Interfaces;
 using CalroLix.Properties;
