@@ -18,6 +18,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using static CalroLix.Properties.AppResources;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CalroLix.Droid.BluetoothCalls))]
+
 namespace CalroLix.Droid
 {
 
@@ -335,6 +337,21 @@ namespace CalroLix.Droid
         }
 
         public void RedirectSettings() { }
+
+        /// <summary>
+        /// Opens a connection to the paired printer of that name; true when it opened.
+        /// </summary>
+        public bool Connect(string deviceName)
+        {
+            var device = BluetoothAdapter.DefaultAdapter?.BondedDevices?.FirstOrDefault(d => d.Name == deviceName);
+            if (device == null) return false;
+
+            printerSetup = new PrinterSetup { PrinterName = device.Name, MacAddress = device.Address };
+            CloseBT();
+            FindBt();
+            // Run off the caller's context, so a call from the UI thread cannot wait on itself.
+            return Task.Run(() => OpenBt()).GetAwaiter().GetResult();
+        }
 
         /// <summary>
         /// finds the paired printer device and its service uuid

@@ -1,12 +1,13 @@
 using Android;
 using AndroidX.Core.App;
-using Java.Net;
 using CalroLix.Interfaces;
 using CalroLix.Properties;
 using SharedClasses;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+
+[assembly: Xamarin.Forms.Dependency(typeof(CalroLix.Droid.PermissionLogic))]
 
 namespace CalroLix.Droid
 {

@@ -9,6 +9,8 @@ using Xamarin.Forms.Platform.Android;
 
 using AColor = Android.Graphics.Color;
 
+[assembly: ExportRenderer(typeof(SharedClasses.CustomControls.CustomEntry), typeof(CalroLix.Droid.CustomEntryRenderer))]
+
 namespace CalroLix.Droid
 {
     class CustomEntryRenderer : EntryRenderer

@@ -3,6 +3,8 @@ using Android.Content;
 
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(SharedClasses.CustomControls.CustomFrame), typeof(CalroLix.Droid.CustomFrameRenderer))]
+
 namespace CalroLix.Droid
 {
     public class CustomFrameRenderer : FrameRenderer

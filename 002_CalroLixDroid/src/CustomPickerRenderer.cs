@@ -7,6 +7,8 @@ using SharedClasses.CustomControls;
 
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(SharedClasses.CustomControls.CustomPicker), typeof(CalroLix.Droid.CustomPickerRenderer))]
+
 namespace CalroLix.Droid
 {
     public class CustomPickerRenderer : Xamarin.Forms.Platform.Android.AppCompat.PickerRenderer

@@ -5,6 +5,8 @@ using SharedClasses;
 using System;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CalroLix.Droid.GetFileLogic))]
+
 namespace CalroLix.Droid
 {
     public class GetFileLogic : IGetFileLogic

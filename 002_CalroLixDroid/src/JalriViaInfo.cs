@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(CalroLix.Droid.JalriViaInfo))]
+
 namespace CalroLix.Droid
 {
     public class JalriViaInfo : IJalriViaInfo

@@ -30,6 +30,14 @@ namespace Xamarin.Essentials
         internal static void Raise(string what) => Changed?.Invoke(null, what);
     }
 
+    public static class Platform
+    {
+        public static bool Initialized { get; private set; }
+
+        /// <summary>Called by the Android head with its activity and saved state.</summary>
+        public static void Init(object activity, object bundle) => Initialized = true;
+    }
+
     public static class Preferences
     {
         static readonly object gate = new object();
