@@ -360,7 +360,7 @@ namespace SharedClasses.ViewModel
 				string locationCode = string.Empty;
 				try
 				{
-					Preferences.Set("StoppedTimerTime", "");
+					Preferences.Remove("StoppedTimerTime");
 					Preferences.Set("LastLoginTime", DateTime.Now.ToString("dd-MMM-yyyy HH:mm tt"));
 					// In offline mode the network login is skipped completely and the
 					// automatic-login routing is used instead.

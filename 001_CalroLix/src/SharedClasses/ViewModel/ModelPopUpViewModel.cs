@@ -41,6 +41,17 @@ namespace SharedClasses.ViewModel
             }
         }
 
+        bool _isShowIndicator;
+
+        /// <summary>
+        /// True while the selected printer is being deleted.
+        /// </summary>
+        public bool IsShowIndicator
+        {
+            get => _isShowIndicator;
+            set => SetProperty(ref _isShowIndicator, value);
+        }
+
         /// <summary>
         /// All the work will be done before navigation.
         /// </summary>
@@ -89,6 +100,7 @@ namespace SharedClasses.ViewModel
             {
                 if (epv != null && epv.SelectedPrinterSetup != null)
                 {
+                    IsShowIndicator = true;
                     result = await PrinterSetupDataSource.DeletePrinter(epv.SelectedPrinterSetup);
                     // Removes the config rows that share the printer's MAC address, so no settings
                     // stay behind for the deleted printer.
@@ -106,6 +118,7 @@ namespace SharedClasses.ViewModel
             }
             finally
             {
+                IsShowIndicator = false;
                 if (result <= 0)
                 {
                     // The alert is posted to the main thread and not awaited, so navigation to the
