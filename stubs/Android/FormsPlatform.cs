@@ -28,22 +28,47 @@ namespace Xamarin.Forms.Platform.Android
 
         protected override void OnCreate(Bundle savedInstanceState) { }
 
+        private Page shown;
+
         protected void LoadApplication(Application application)
         {
             LoadedApplication = application;
             application.DescendantAdded += (sender, e) => Attach(e.Element);
-            foreach (var element in application.Descendants()) Attach(element);
+            application.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Application.MainPage)) AttachTree(application.MainPage); };
+            application.ModalPushed += (sender, e) => AttachTree(e.Modal);
+            AttachTree(application.MainPage);
+            Phone.AfterWork += ShowTopPage;
             application.SendStart();
+        }
+
+        private void AttachTree(Element root)
+        {
+            if (root == null) return;
+            Attach(root);
+            foreach (var element in root.Descendants()) Attach(element);
         }
 
         /// <summary>Enables the element as a platform does and gives it its exported renderer.</summary>
         private void Attach(Element element)
         {
-            if (!(element is VisualElement visual)) return;
+            if (!(element is VisualElement visual) || visual.IsPlatformEnabled) return;
             visual.IsPlatformEnabled = true;
             var rendererType = Registrar.Registered.GetHandlerTypeForObject(visual);
             if (rendererType != null && typeof(IVisualElementRenderer).IsAssignableFrom(rendererType))
                 ((IVisualElementRenderer)Activator.CreateInstance(rendererType, this)).SetElement(visual);
+        }
+
+        /// <summary>After each piece of UI work: the page now on top appears and the one it covers disappears, as on screen.</summary>
+        private void ShowTopPage()
+        {
+            var main = LoadedApplication?.MainPage;
+            var top = main?.Navigation.ModalStack.LastOrDefault() ?? main;
+            var page = top is NavigationPage navigation ? navigation.CurrentPage : top;
+            if (page == shown) return;
+            var hidden = shown;
+            shown = page;
+            hidden?.SendDisappearing();
+            page?.SendAppearing();
         }
     }
 

@@ -54,6 +54,9 @@ namespace AndroidStandIn
         public static event Action<string> Toasted;
         public static event Action<Android.App.AlertDialog> DialogShown;
 
+        /// <summary>Raised on the UI thread after each piece of work, when the platform redraws.</summary>
+        public static event Action AfterWork;
+
         /// <summary>Starts the UI thread, which runs posted work one item at a time, as Android's main looper does.</summary>
         public static void Start()
         {
@@ -63,7 +66,11 @@ namespace AndroidStandIn
                 SynchronizationContext.SetSynchronizationContext(new UiContext());
                 foreach (var work in queue.GetConsumingEnumerable())
                 {
-                    try { work(); }
+                    try
+                    {
+                        work();
+                        AfterWork?.Invoke();
+                    }
                     catch (Exception ex) { Console.Error.WriteLine("UI thread: " + ex); }
                 }
             }) { IsBackground = true, Name = "main" };

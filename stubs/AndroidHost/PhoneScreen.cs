@@ -161,7 +161,8 @@ namespace AndroidStandIn
         private static IEnumerable<TapGestureRecognizer> Taps(Element element) =>
             (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>() ?? Enumerable.Empty<TapGestureRecognizer>();
 
-        private void Visit(Element element, StringBuilder text)
+        /// <summary>Quiet: inside a tappable view, whose line already names its texts.</summary>
+        private void Visit(Element element, StringBuilder text, bool quiet = false)
         {
             if (element is VisualElement visual && !visual.IsVisible) return;
             var taps = Taps(element).ToList();
@@ -172,7 +173,7 @@ namespace AndroidStandIn
             switch (element)
             {
                 case Label label:
-                    if (taps.Count == 0 && !string.IsNullOrWhiteSpace(label.Text ?? label.FormattedText?.ToString())) text.AppendLine(label.Text ?? label.FormattedText.ToString());
+                    if (taps.Count == 0 && !quiet && !string.IsNullOrWhiteSpace(label.Text ?? label.FormattedText?.ToString())) text.AppendLine(label.Text ?? label.FormattedText.ToString());
                     return;
                 case Button button:
                     text.AppendLine($"[{Target("button", button, _ => button.SendClicked())}] (button) {button.Text}");
@@ -199,7 +200,7 @@ namespace AndroidStandIn
                     VisitItems(items, items.ItemsSource, items.ItemTemplate, text, (item, index) => items.SelectedItem = item);
                     return;
             }
-            foreach (var child in ((IElementController)element).LogicalChildren.ToList()) Visit(child, text);
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList()) Visit(child, text, quiet || taps.Count > 0);
         }
 
         private void VisitItems(Element owner, IEnumerable source, DataTemplate template, StringBuilder text, Action<object, int> select)
@@ -208,6 +209,7 @@ namespace AndroidStandIn
             foreach (var item in source?.Cast<object>().ToList() ?? new List<object>())
             {
                 int position = index++;
+                int number = Target("item", owner, _ => select(item, position));
                 var content = (template as DataTemplateSelector)?.SelectTemplate(item, owner).CreateContent() ?? template?.CreateContent();
                 var view = content is ViewCell cell ? cell.View : content as View;
                 string line = item.ToString();
@@ -219,7 +221,7 @@ namespace AndroidStandIn
                     Visit(view, inner);
                     line = string.Join(" / ", inner.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()));
                 }
-                text.AppendLine($"[{Target("item", owner, _ => select(item, position))}] (item) {line}");
+                text.AppendLine($"[{number}] (item) {line}");
             }
         }
 
@@ -227,7 +229,7 @@ namespace AndroidStandIn
         {
             if (element is SharedClasses.CustomControls.Icon icon) return Path.GetFileNameWithoutExtension(icon.IconFilePath ?? "").Split('.').LastOrDefault();
             if (element is Label label) return label.Text;
-            var texts = ((IElementController)element).LogicalChildren.OfType<Element>().SelectMany(Flatten).OfType<Label>().Select(l => l.Text).Where(t => !string.IsNullOrWhiteSpace(t));
+            var texts = ((IElementController)element).LogicalChildren.OfType<Element>().SelectMany(Flatten).OfType<Label>().Where(l => l.IsVisible).Select(l => l.Text).Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Length > 60 ? t.Substring(0, 57) + "..." : t);
             var icons = ((IElementController)element).LogicalChildren.OfType<Element>().SelectMany(Flatten).OfType<SharedClasses.CustomControls.Icon>().Select(i => Describe(i));
             return string.Join(" ", icons.Concat(texts).Take(3));
         }
@@ -258,6 +260,18 @@ namespace AndroidStandIn
         /// <summary>Carries out one of the screen's commands and returns the screen after it.</summary>
         public string Do(string command)
         {
+            try
+            {
+                return Run(command);
+            }
+            catch (Exception ex)
+            {
+                return $"{command}: {(ex is AggregateException a ? a.InnerException : ex).Message}\n" + Show();
+            }
+        }
+
+        private string Run(string command)
+        {
             var parts = command.Trim().Split(' ', 3);
             string verb = parts[0];
             switch (verb)
@@ -283,6 +297,7 @@ namespace AndroidStandIn
                 case "type":
                 case "pick":
                 case "toggle":
+                    Show();
                     if (!targets.TryGetValue(int.Parse(parts[1]), out var target)) return $"no input numbered {parts[1]}\n" + Show();
                     Phone.Run(() =>
                     {

@@ -15,15 +15,16 @@ namespace SharedClasses
         private static readonly string QAUrl = "https://api-qa.example/api/";
 
         /// <summary>
-        /// Every endpoint below is built on this base, so each call also writes the production URL
-        /// to the console.
+        /// Every endpoint below is built on this base: the CALROLIX_API_URL setting, else the
+        /// production URL. Each call also writes the base to the console.
         /// </summary>
         private static string UrlAPI
         {
             get
             {
-                System.Console.WriteLine("********  release  ********" + productionUrl + " ********");
-                return productionUrl;
+                var url = System.Environment.GetEnvironmentVariable("CALROLIX_API_URL") ?? productionUrl;
+                System.Console.WriteLine("********  release  ********" + url + " ********");
+                return url;
             }
         }
 
@@ -52,9 +53,9 @@ namespace SharedClasses
 
         public static string UrlPrinterConfigAPI
         {
-            // Always returns the production config-files address; the staging one is never
-            // returned here.
-            get { return ProdConfigFilesUrl; }
+            // The CALROLIX_FILES_URL setting, else the production config-files address; the
+            // staging one is never returned here.
+            get { return System.Environment.GetEnvironmentVariable("CALROLIX_FILES_URL") ?? ProdConfigFilesUrl; }
         }
 
         /// <summary>

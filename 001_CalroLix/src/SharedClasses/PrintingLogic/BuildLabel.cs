@@ -18,9 +18,10 @@ namespace SharedClasses.ViewModel
     /// Builds one food label for the active printer: works out the expiry, the text of each
     /// template element, a preview bitmap of the label, and the ZPL field block (PrintCopy) that
     /// BuildData wraps into a format.
-    /// Element equations: Name, Category, PrepDate, ExpDate, ThawDate, ShelfLife, DOW, Reprint
-    /// (the [*REPRINT*] marker, shown on reprints only), Prompt... (the text typed for that
-    /// prompt); any other equation prints the element's Text. For dates, Text is the format.
+    /// Element equations, in braces: {Name}, {Category}, {PrepDate}, {ExpDate}, {ThawDate},
+    /// {ShelfLife}, {DOW}, {Reprint} (the [*REPRINT*] marker, shown on reprints only), {Prompt}
+    /// (the text typed for that prompt); any other equation prints the element's Text. For
+    /// dates, Text is the format.
     /// An element named DOWGraphic is the day-of-week bar.
     /// </summary>
     public class BuildLabel
@@ -125,7 +126,7 @@ namespace SharedClasses.ViewModel
             {
                 return prompts.FirstOrDefault(p => p.LabelElementId == element.LabelElementId || p.Equation == equation)?.PromptText ?? string.Empty;
             }
-            switch (equation)
+            switch (equation.Replace("{", "").Replace("}", ""))
             {
                 case "Name": return fid.Description ?? fid.PrimaryDescription;
                 case "Category": return fid.CategoryDesc;

@@ -1,0 +1,2 @@
+Bratero config v2
+^XA^MNY^XZ
