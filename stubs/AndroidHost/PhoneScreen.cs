@@ -176,7 +176,7 @@ namespace AndroidStandIn
                     if (taps.Count == 0 && !quiet && !string.IsNullOrWhiteSpace(label.Text ?? label.FormattedText?.ToString())) text.AppendLine(label.Text ?? label.FormattedText.ToString());
                     return;
                 case Button button:
-                    text.AppendLine($"[{Target("button", button, _ => button.SendClicked())}] (button) {button.Text}");
+                    text.AppendLine($"[{Target("button", button, _ => button.SendClicked())}] (button{(button.IsEnabled ? "" : ", off")}) {button.Text}");
                     return;
                 case SearchBar search:
                     text.AppendLine($"[{Target("type", search, value => { search.Text = value; search.OnSearchButtonPressed(); })}] (search) {search.Placeholder}: {search.Text}");

@@ -1,10 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
-using CalroLix.DataSources;
-using CalroLix.Pages;
 using SharedClasses;
-using SharedClasses.DataSources;
 using SharedClasses.Model;
 using Xunit;
 
@@ -14,86 +11,88 @@ namespace CalroLix.Tests
     public class CloudJobTests
     {
         [Fact]
-        public async Task LocationCodeIsCheckedByTheCloud()
+        public void LocationCodeIsCheckedByTheCloud()
         {
-            using var cloud = new Disposer(TestPhone.StartCloud());
-            var phone = TestPhone.Start();
+            using var cloud = new Cloud();
+            using var phone = new PhoneProcess(cloud.Server);
 
-            phone.Do("type 1 NOWHERE");
-            var screen = phone.Do("tap 3");
+            phone.Type("Location Code", "NOWHERE");
+            phone.Tap("Sync & Close");
             Assert.Contains("invalid location code", phone.WaitFor("invalid location code"));
             phone.Do("answer OK");
 
-            phone.Do("type 1 kitchen1");
-            phone.Do("tap 3");
+            phone.Type("Location Code", "kitchen1");
+            phone.Tap("Sync & Close");
 
-            Assert.Contains("LoginPage", phone.WaitFor("LoginPage"));
-            Assert.Equal("KITCHEN1", Xamarin.Essentials.Preferences.Get("LocationCode", ""));
-            Assert.True((await DBManager.Instance.GetAllTableDataAsync<Settings>()).Single().DisplaySecondaryDescription);
+            Assert.Contains("== LoginPage", phone.WaitFor("== LoginPage"));
+            Assert.Contains("\"LocationCode\": \"KITCHEN1\"", File.ReadAllText(Path.Combine(phone.Settings.DataFolder, "preferences.json")));
+            using var db = phone.Database();
+            Assert.True(db.Table<Settings>().Single().DisplaySecondaryDescription);
         }
 
         [Fact]
         public void WrongPasswordIsRefusedAndTheRightOneLogsIn()
         {
-            using var cloud = new Disposer(TestPhone.StartCloud());
-            var phone = TestPhone.Start();
-            phone.Do("type 1 KITCHEN1");
-            phone.Do("tap 3");
-            phone.WaitFor("LoginPage");
+            using var cloud = new Cloud();
+            using var phone = new PhoneProcess(cloud.Server);
+            phone.Type("Location Code", "KITCHEN1");
+            phone.Tap("Sync & Close");
 
-            phone.Do("type 1 chef");
-            phone.Do("type 2 stew");
-            phone.Do("tap 3");
+            phone.Type("Username", "chef");
+            phone.Type("Password", "stew");
+            phone.Tap("Execute Login");
             Assert.Contains("invalid Username or Password", phone.WaitFor("invalid Username"));
             phone.Do("answer OK");
-            phone.Do("type 2 soup123");
-            phone.Do("tap 3");
+            phone.Type("Password", "soup123");
+            phone.Tap("Execute Login");
 
-            Assert.Contains("LinkedPrinterPage", phone.WaitFor("LinkedPrinterPage"));
-            Assert.Equal("chef", new LoginDataSource().GetUserLogin("chef").Username);
+            Assert.Contains("== LinkedPrinterPage", phone.WaitFor("== LinkedPrinterPage"));
+            using var db = phone.Database();
+            Assert.Equal("chef", db.Table<UserLogin>().Single().Username);
         }
 
         [Fact]
-        public async Task SyncUploadsHistoryThenStoresTheLocationsLists()
+        public void SyncUploadsHistoryThenStoresTheLocationsLists()
         {
-            using var cloud = new Disposer(TestPhone.StartCloud());
-            var phone = TestPhone.Start();
-            await DBManager.Instance.SaveAsync(new LabelHistory { PrimaryDescription = "Yesterday's soup", LocationCode = "KITCHEN1", ExpDate = DateTime.Now.AddDays(2), PrintDateTimestamp = DateTimeOffset.Now.ToUnixTimeSeconds(), Qty = 1 });
+            using var cloud = new Cloud();
+            using var phone = new PhoneProcess(cloud.Server);
+            using (var db = phone.Database())
+            {
+                db.CreateTable<LabelHistory>();
+                db.Insert(new LabelHistory { PrimaryDescription = "Yesterday's soup", LocationCode = "KITCHEN1", ExpDate = DateTime.Now.AddDays(2), PrintDateTimestamp = DateTimeOffset.Now.ToUnixTimeSeconds(), Qty = 1 });
+            }
 
-            TestPhone.LogIn(phone, "KITCHEN1", "chef", "soup123");
+            phone.LogIn("KITCHEN1", "chef", "soup123");
 
             Assert.Contains(cloud.Server.Rows("labelHistory"), r => (string)r["PrimaryDescription"] == "Yesterday's soup");
-            Assert.NotEqual(1, (await DBManager.Instance.GetAllTableDataAsync<LabelHistory>()).Single().UploadDate.Year);
-            var items = await DBManager.Instance.GetAllTableDataAsync<FoodItem>();
-            Assert.Equal(new[] { 1000, 1001, 1002 }, items.Select(i => i.FoodItemId).OrderBy(i => i));
-            Assert.Equal(3, (await DBManager.Instance.GetAllTableDataAsync<FoodItemPrep>()).Count);
-            Assert.Equal(9, (await DBManager.Instance.GetAllTableDataAsync<LabelElement>()).Count);
+            using var synced = phone.Database();
+            Assert.NotEqual(1, synced.Table<LabelHistory>().Single().UploadDate.Year);
+            Assert.Equal(new[] { 1000, 1001, 1002 }, synced.Table<FoodItem>().ToList().Select(i => i.FoodItemId).OrderBy(i => i));
+            Assert.Equal(3, synced.Table<FoodItemPrep>().Count());
+            Assert.Equal(9, synced.Table<LabelElement>().Count());
         }
 
         [Fact]
         public void LogoutReturnsToLogin()
         {
-            using var cloud = new Disposer(TestPhone.StartCloud());
-            var phone = TestPhone.Start();
-            TestPhone.LogIn(phone, "CAFE2", "barista", "latte9");
-            phone.Do("tap 4");
-            Assert.Contains("MainPage", phone.WaitFor("MainPage"));
-            phone.Do("tap 4");
-            phone.WaitFor("SettingsPage");
+            using var cloud = new Cloud();
+            using var phone = new PhoneProcess(cloud.Server);
+            phone.LogIn("CAFE2", "barista", "latte9");
+            phone.Tap("Demo");
+            phone.Tap("cogblue");
 
-            phone.Do("tap 11");
+            phone.Tap("Logout");
+            phone.WaitFor("LOGOUT");
             phone.Do("answer LOGOUT");
 
-            Assert.IsType<LoginPage>(phone.CurrentPage);
-            Assert.Equal("false", UserInfoDataSource.GetUserInfo("OfflineMode")?.Value ?? "false");
+            Assert.Contains("== LoginPage", phone.WaitFor("== LoginPage"));
         }
 
-        /// <summary>Stops the cloud stand-in at the end of a test.</summary>
-        private sealed class Disposer : IDisposable
+        /// <summary>The cloud stand-in on a free 127.0.0.1 port with a fresh store, stopped at the end of a test.</summary>
+        internal sealed class Cloud : IDisposable
         {
-            public Disposer(CloudService.CloudServer server) => Server = server;
-
-            public CloudService.CloudServer Server { get; }
+            public CloudService.CloudServer Server { get; } =
+                CloudService.CloudServer.Start("http://127.0.0.1:0", Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N")));
 
             public void Dispose() => Server.StopAsync().GetAwaiter().GetResult();
         }

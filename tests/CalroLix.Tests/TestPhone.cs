@@ -22,26 +22,5 @@ namespace CalroLix.Tests
         };
 
         public static PhoneScreen Start(PhoneSettings settings = null) => PhoneScreen.Start(settings ?? Settings());
-
-        /// <summary>The cloud stand-in on a free 127.0.0.1 port with a fresh store, and the app's URL settings pointed at it.</summary>
-        public static CloudService.CloudServer StartCloud()
-        {
-            var cloud = CloudService.CloudServer.Start("http://127.0.0.1:0", Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N")));
-            Environment.SetEnvironmentVariable("CALROLIX_API_URL", cloud.Url + "/api/");
-            Environment.SetEnvironmentVariable("CALROLIX_FILES_URL", cloud.Url + "/printerconfigfiles/");
-            return cloud;
-        }
-
-        /// <summary>From the first page: location code, user and password, then the sync that follows.</summary>
-        public static string LogIn(PhoneScreen phone, string location, string user, string password)
-        {
-            phone.Do("type 1 " + location);
-            phone.Do("tap 3");
-            phone.WaitFor("LoginPage");
-            phone.Do("type 1 " + user);
-            phone.Do("type 2 " + password);
-            phone.Do("tap 3");
-            return phone.WaitFor("LinkedPrinterPage");
-        }
     }
 }

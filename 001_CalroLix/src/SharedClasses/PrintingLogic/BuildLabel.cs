@@ -27,6 +27,7 @@ namespace SharedClasses.ViewModel
     public class BuildLabel
     {
         public const string DowGraphicField = "DOWGraphic";
+        private const string ReprintMarker = "[*REPRINT*]";
 
         public int numberofDotsPerInchFor300DPIPrinter = (int)PrinterDpi.Brother4Inches;
         public int LabelWidthInInch { get; private set; }
@@ -61,7 +62,8 @@ namespace SharedClasses.ViewModel
 
             var now = DateTime.Now;
             var prep = FoodItemPrepDataSource.GetSingleFoodItemPrep(fid.FoodItemId);
-            ExpDate = Expiry(fid, prep, now);
+            var item = FoodItemDataSource.GetSingleFoodItem(fid.FoodItemId);
+            ExpDate = Expiry(prep, now);
             DOW = ExpDate.ToString("dddd", CultureInfo.CurrentCulture).ToUpperInvariant();
             var prompts = SavedPrompts();
 
@@ -84,31 +86,39 @@ namespace SharedClasses.ViewModel
                             canvas.DrawBitmap(bar, element.PosX, element.PosY);
                         continue;
                     }
-                    string text = ElementText(element, fid, prep, now, prompts);
+                    string text = ElementText(element, fid, item, prep, now, prompts);
                     if (string.IsNullOrEmpty(text)) continue;
                     float size = element.FontSize > 0 ? element.FontSize : 24;
+                    zpl.Append(ZplField(element, text, (int)size));
+                    // The reprint marker stays in the ZPL (BuildData strips it from first prints)
+                    // and shows in the preview of a reprint only.
+                    if (text == ReprintMarker && !fid.IsReprint) continue;
                     paint.TextSize = size;
                     canvas.Save();
                     canvas.RotateDegrees((float)element.Rotation, element.PosX, element.PosY);
                     canvas.DrawText(text, element.PosX, element.PosY + size, paint);
                     canvas.Restore();
-                    zpl.Append(ZplField(element, text, (int)size));
                 }
             }
             PrintCopy = zpl.ToString();
             return bitmap;
         }
 
-        private static DateTime Expiry(FoodItemsDisplay fid, FoodItemPrep prep, DateTime now)
+        /// <summary>
+        /// From the item's prep data: the end of the shift NumShifts shifts on, else the end of day
+        /// EOD, else now plus the shelf life in days, hours or minutes.
+        /// </summary>
+        private static DateTime Expiry(FoodItemPrep prep, DateTime now)
         {
-            if (prep != null && prep.NumShifts > 0)
+            if (prep == null) return now;
+            if (prep.NumShifts > 0)
             {
                 var shift = new ShiftLogic();
                 shift.getShiftLogic(prep);
                 if (shift.ShiftExpDate != default) return shift.ShiftExpDate;
             }
-            var shelfLife = new ShelfLifeLogic(fid.ShelfLifeDays ?? 0, fid.ShelfLifeHours ?? 0, fid.ShelfLifeMinutes ?? 0, new EquationDateFormat(), fid.Eod ?? 0);
-            return (fid.Eod ?? 0) > 0 ? shelfLife.GetEndOfDayDateTime(now, fid.Eod.Value) : now.AddMilliseconds(shelfLife.ShelfLifeValueMili);
+            var shelfLife = new ShelfLifeLogic(prep.ShelfLifeDays, prep.ShelfLifeHours, prep.ShelfLifeMinutes, new EquationDateFormat(), prep.Eod);
+            return prep.Eod > 0 ? shelfLife.GetEndOfDayDateTime(now, prep.Eod) : now.AddMilliseconds(shelfLife.ShelfLifeValueMili);
         }
 
         private static List<PromptFields> SavedPrompts()
@@ -117,7 +127,7 @@ namespace SharedClasses.ViewModel
             return string.IsNullOrWhiteSpace(saved) ? new List<PromptFields>() : JsonConvert.DeserializeObject<List<PromptFields>>(saved) ?? new List<PromptFields>();
         }
 
-        private string ElementText(LabelElement element, FoodItemsDisplay fid, FoodItemPrep prep, DateTime now, List<PromptFields> prompts)
+        private string ElementText(LabelElement element, FoodItemsDisplay fid, FoodItem item, FoodItemPrep prep, DateTime now, List<PromptFields> prompts)
         {
             var edf = new EquationDateFormat();
             string format = string.IsNullOrWhiteSpace(element.Text) ? "MM/dd/yy HH:mm" : element.Text;
@@ -128,16 +138,16 @@ namespace SharedClasses.ViewModel
             }
             switch (equation.Replace("{", "").Replace("}", ""))
             {
-                case "Name": return fid.Description ?? fid.PrimaryDescription;
-                case "Category": return fid.CategoryDesc;
+                case "Name": return fid.Description ?? item?.PrimaryDescription;
+                case "Category": return fid.CategoryDesc ?? CategoryDataSource.GetCategory(item?.CategoryId ?? 0)?.Description;
                 case "PrepDate": return edf.FormatDateTime(now, format);
                 case "ExpDate": return edf.FormatDateTime(ExpDate, format);
                 case "ThawDate":
                     var thaw = new ThawLogic(prep?.ThawDays ?? 0, prep?.ThawHours ?? 0, prep?.ThawMinutes ?? 0, edf);
                     return edf.FormatDateTime(EquationDateFormat.FormatDateFromEpoch(thaw.ModifiedMili), format);
-                case "ShelfLife": return new ShelfLifeLogic(fid.ShelfLifeDays ?? 0, fid.ShelfLifeHours ?? 0, fid.ShelfLifeMinutes ?? 0, edf, fid.Eod ?? 0).ShelfLifeValue?.Trim();
+                case "ShelfLife": return prep == null ? null : new ShelfLifeLogic(prep.ShelfLifeDays, prep.ShelfLifeHours, prep.ShelfLifeMinutes, edf, prep.Eod).ShelfLifeValue?.Trim();
                 case "DOW": return DOW;
-                case "Reprint": return "[*REPRINT*]";
+                case "Reprint": return ReprintMarker;
                 default: return element.Text;
             }
         }
