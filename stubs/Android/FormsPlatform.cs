@@ -34,11 +34,18 @@ namespace Xamarin.Forms.Platform.Android
         {
             LoadedApplication = application;
             application.DescendantAdded += (sender, e) => Attach(e.Element);
-            application.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Application.MainPage)) AttachTree(application.MainPage); };
+            application.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Application.MainPage)) SetRoot(application); };
             application.ModalPushed += (sender, e) => AttachTree(e.Modal);
             AttachTree(application.MainPage);
             Phone.AfterWork += ShowTopPage;
             application.SendStart();
+        }
+
+        /// <summary>A new main page replaces everything shown, modal pages too, as Android's platform does.</summary>
+        private void SetRoot(Application application)
+        {
+            while (application.NavigationProxy.ModalStack.Count > 0) _ = application.NavigationProxy.PopModalAsync(false);
+            AttachTree(application.MainPage);
         }
 
         private void AttachTree(Element root)

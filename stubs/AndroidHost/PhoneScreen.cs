@@ -215,10 +215,17 @@ namespace AndroidStandIn
                 string line = item.ToString();
                 if (view != null)
                 {
-                    view.BindingContext = item;
-                    view.Parent = owner;
                     var inner = new StringBuilder();
-                    Visit(view, inner);
+                    try
+                    {
+                        view.BindingContext = item;
+                        view.Parent = owner;
+                        Visit(view, inner);
+                    }
+                    catch (Exception ex)
+                    {
+                        notify($"error drawing {item}: {ex.Message}");
+                    }
                     line = string.Join(" / ", inner.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()));
                 }
                 text.AppendLine($"[{number}] (item) {line}");

@@ -28,6 +28,10 @@ namespace SharedClasses.Behaviors
         protected override void OnAttachedTo(View bindable)
         {
             base.OnAttachedTo(bindable);
+            // A behavior has no binding context of its own: it follows its view's, so that
+            // bindings such as CommandParameter="{Binding .}" see the row.
+            BindingContext = bindable.BindingContext;
+            bindable.BindingContextChanged += OnViewBindingContextChanged;
             eventInfo = bindable.GetType().GetRuntimeEvent(EventName) ?? throw new ArgumentException($"No event '{EventName}' on {bindable.GetType().Name}");
             var method = typeof(EventToCommandBehavior).GetTypeInfo().GetDeclaredMethod(nameof(OnEvent));
             handler = method.CreateDelegate(eventInfo.EventHandlerType, this);
@@ -36,9 +40,12 @@ namespace SharedClasses.Behaviors
 
         protected override void OnDetachingFrom(View bindable)
         {
+            bindable.BindingContextChanged -= OnViewBindingContextChanged;
             eventInfo?.RemoveEventHandler(bindable, handler);
             base.OnDetachingFrom(bindable);
         }
+
+        private void OnViewBindingContextChanged(object sender, EventArgs e) => BindingContext = ((BindableObject)sender).BindingContext;
 
         private void OnEvent(object sender, object eventArgs) => OnInvoke(eventArgs);
 
@@ -60,10 +67,9 @@ namespace SharedClasses.Behaviors
     {
         protected override void OnInvoke(object eventArgs)
         {
-            if (CommandParameter is Model.FoodItemList row)
-            {
-                row.IsActive = (int)Converter.Convert(eventArgs, typeof(int), null, CultureInfo.CurrentCulture);
-            }
+            // Toggles raised while the row is still being bound have no row to save yet.
+            if (!(CommandParameter is Model.FoodItemList row)) return;
+            row.IsActive = (int)Converter.Convert(eventArgs, typeof(int), null, CultureInfo.CurrentCulture);
             base.OnInvoke(eventArgs);
         }
     }

@@ -36,9 +36,9 @@ namespace SharedClasses.RestLayer
         public RestCall(HttpClient httpClient)
         {
             _httpClient = httpClient;
-            // Timeout is set on the injected client, so it applies to every user of that instance.
-            // It can only be changed before the client's first request.
-            _httpClient.Timeout = TimeSpan.FromSeconds(40);
+            // The client itself never times out: a client's Timeout cannot change after its first
+            // request, so each call sets its own limit instead (40 s for data, 80 s for files).
+            _httpClient.Timeout = System.Threading.Timeout.InfiniteTimeSpan;
             executionPolicy = AddExecutionPolicy();
             request.Headers.Add("Accept", "application/json");
         }
@@ -67,7 +67,7 @@ namespace SharedClasses.RestLayer
 
                 // GetAsync uses the client's default headers, so the Accept header on the shared
                 // request is not sent.
-                var response = await executionPolicy.ExecuteAsync(async () => await _httpClient.GetAsync(url).ConfigureAwait(false));
+                var response = await executionPolicy.ExecuteAsync(async () => await _httpClient.GetAsync(url, new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(40)).Token).ConfigureAwait(false));
 
                 // The 401 branch does not check for null, so a null response would throw and the
                 // catch would return default.
@@ -118,13 +118,9 @@ namespace SharedClasses.RestLayer
         /// <returns>Http response.</returns>
         public async Task<byte[]> DownloadFileAsync(string url)
         {
-            // Changing Timeout after the shared client has sent a request throws
-            // InvalidOperationException, which the catch below swallows, so the download returns
-            // null.
-            _httpClient.Timeout = TimeSpan.FromSeconds(80);
             try
             {
-                var response = await executionPolicy.ExecuteAsync(async () => await _httpClient.GetAsync(url).ConfigureAwait(false));
+                var response = await executionPolicy.ExecuteAsync(async () => await _httpClient.GetAsync(url, new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(80)).Token).ConfigureAwait(false));
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {

@@ -41,7 +41,6 @@ namespace SharedClasses.Utilities
         {
             var path = Path.Combine(folder, fileName);
             if (File.Exists(path)) return;
-            // A fresh client for each file: a client's timeout cannot change after its first request.
             var bytes = await IocServiceProvider.ServiceProvider.GetService<IRestCall>().DownloadFileAsync(url).ConfigureAwait(false);
             if (bytes == null) return;
             Directory.CreateDirectory(folder);
