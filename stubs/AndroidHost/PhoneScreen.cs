@@ -2,7 +2,8 @@
 // picker, switch, button, tappable view and list item, numbered where it takes input), the
 // dialogs, alerts and toasts as they come, and takes the user's commands on the real Forms
 // elements: tap N, type N <text>, pick N <item>, toggle N, back, answer <button>, wait <seconds>,
-// screen. Canvas views that paint are saved as PNG files in the data folder.
+// screen; and the phone's own: sleep and resume (the app leaves and comes back to the screen),
+// network on|off. Canvas views that paint are saved as PNG files in the data folder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -197,10 +198,21 @@ namespace AndroidStandIn
                     VisitItems(list, list.ItemsSource, list.ItemTemplate, text, (item, index) => { list.SelectedItem = item; list.NotifyRowTapped(index, null); });
                     return;
                 case SelectableItemsView items:
+                    VisitPart((items as StructuredItemsView)?.Header, items, text);
                     VisitItems(items, items.ItemsSource, items.ItemTemplate, text, (item, index) => items.SelectedItem = item);
+                    VisitPart((items as StructuredItemsView)?.Footer, items, text);
                     return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList()) Visit(child, text, quiet || taps.Count > 0);
+        }
+
+        /// <summary>A list's header or footer view, drawn with the list's binding context.</summary>
+        private void VisitPart(object part, Element owner, StringBuilder text)
+        {
+            if (!(part is View view)) return;
+            if (view.Parent == null) view.Parent = owner;
+            view.BindingContext = owner.BindingContext;
+            Visit(view, text);
         }
 
         private void VisitItems(Element owner, IEnumerable source, DataTemplate template, StringBuilder text, Action<object, int> select)
@@ -297,6 +309,16 @@ namespace AndroidStandIn
                         else main.SendBackButtonPressed();
                     });
                     break;
+                case "sleep":
+                    Phone.Run(() => Application.Current.SendSleep());
+                    break;
+                case "resume":
+                    Phone.Run(() => Application.Current.SendResume());
+                    break;
+                case "network":
+                    Phone.Settings.NetworkOn = parts[1] == "on";
+                    PhoneState.NetworkAccess = Phone.Settings.NetworkOn ? NetworkAccess.Internet : NetworkAccess.None;
+                    break;
                 case "answer":
                     Answer(command.Trim().Substring(verb.Length).Trim());
                     break;
@@ -313,7 +335,7 @@ namespace AndroidStandIn
                     });
                     break;
                 default:
-                    return "commands: tap N, type N <text>, pick N <item>, toggle N, back, answer <button>, wait <seconds>, screen, quit\n";
+                    return "commands: tap N, type N <text>, pick N <item>, toggle N, back, answer <button>, wait <seconds>, sleep, resume, network on|off, screen, quit\n";
             }
             Settle();
             return Show();

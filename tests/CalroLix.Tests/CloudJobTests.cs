@@ -91,8 +91,10 @@ namespace CalroLix.Tests
         /// <summary>The cloud stand-in on a free 127.0.0.1 port with a fresh store, stopped at the end of a test.</summary>
         internal sealed class Cloud : IDisposable
         {
-            public CloudService.CloudServer Server { get; } =
-                CloudService.CloudServer.Start("http://127.0.0.1:0", Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N")));
+            public Cloud(string url = "http://127.0.0.1:0", string store = null) =>
+                Server = CloudService.CloudServer.Start(url, store ?? Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N")));
+
+            public CloudService.CloudServer Server { get; }
 
             public void Dispose() => Server.StopAsync().GetAwaiter().GetResult();
         }

@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AndroidStandIn;
+using SharedClasses.Model;
+using Xunit;
+
+namespace CalroLix.Tests
+{
+    /// <summary>J8 printer list, J9 add a printer, J10 edit/save/test/delete, J11 Brother settings, J12 reset printer.</summary>
+    public class PrinterJobTests
+    {
+        private const string BrotherMac = "00:11:22:33:44:66";
+
+        private static PhoneSettings WithBrother(bool paired) => TestPhone.Settings(new List<PrinterSettings>
+        {
+            new PrinterSettings { Name = "ZQ310", Mac = TestPhone.PrinterMac },
+            new PrinterSettings { Name = "TD-2120N", Mac = BrotherMac, Paired = paired },
+        });
+
+        private static string BrotherCapture(PhoneProcess phone, string text)
+        {
+            var path = Path.Combine(phone.Settings.CaptureFolder, BrotherMac.Replace(':', '-') + ".prn");
+            for (int i = 0; i < 150 && !(File.Exists(path) && File.ReadAllText(path).Contains(text)); i++) System.Threading.Thread.Sleep(200);
+            return File.Exists(path) ? File.ReadAllText(path) : "";
+        }
+
+        /// <summary>Logs in and saves the paired Brother printer as the active one.</summary>
+        private static void SaveBrother(PhoneProcess phone)
+        {
+            phone.LogIn("KITCHEN1", "chef", "soup123");
+            phone.Tap("+BACK");
+            phone.Tap("TD-2120N");
+            phone.Tap("Save");
+            // The save checks the printer's media settings, then reboots it.
+            BrotherCapture(phone, "~JR");
+        }
+
+        [Fact]
+        public void DemoPrinterIsOfferedOnlyToInternalAccounts()
+        {
+            using var cloud = new CloudJobTests.Cloud();
+            using (var kitchen = new PhoneProcess(cloud.Server))
+            {
+                Assert.DoesNotContain("Demo", kitchen.LogIn("KITCHEN1", "chef", "soup123"));
+            }
+            using var cafe = new PhoneProcess(cloud.Server);
+            cafe.LogIn("CAFE2", "barista", "latte9");
+
+            cafe.Tap("Demo");
+
+            Assert.Contains("== MainPage", cafe.WaitFor("== MainPage"));
+            using var db = cafe.Database();
+            Assert.Equal("Demo", db.Table<PrinterSetup>().Single(p => p.IsActive == 1).PrinterName);
+        }
+
+        [Fact]
+        public void DiscoveredPrinterIsPairedThenOpensInTheEditor()
+        {
+            using var cloud = new CloudJobTests.Cloud();
+            using var phone = new PhoneProcess(cloud.Server, WithBrother(paired: false));
+            phone.LogIn("KITCHEN1", "chef", "soup123");
+            phone.Tap("+BACK");
+            Assert.DoesNotContain("TD-2120N", phone.WaitFor("ZQ310"));
+
+            phone.Tap("TD-2120N");
+            phone.Tap("Refresh");
+            phone.WaitFor("Select from available printers");
+            Assert.Matches(@"TD-2120N[^\n]*\n[^\n]*Select from available", phone.Screen);
+            phone.Tap("TD-2120N");
+
+            Assert.Contains("Brother 2 inch", phone.WaitFor("== EditPrinterPage"));
+        }
+
+        [Fact]
+        public void BrotherPrinterIsCheckedAndRebootedOnSaveThenTestedAndDeleted()
+        {
+            using var cloud = new CloudJobTests.Cloud();
+            using var phone = new PhoneProcess(cloud.Server, WithBrother(paired: true));
+            SaveBrother(phone);
+            Assert.Equal("^XA^HH^XZ\r\n~JR\r\n", BrotherCapture(phone, "~JR"));
+            phone.Tap("printsettings TD-2120N");
+
+            phone.Tap("Test");
+            Assert.Contains("^PQ1^XZ", BrotherCapture(phone, "^PQ1^XZ"));
+            phone.Tap("Delete Printer");
+            phone.Tap("Yes, Delete");
+
+            Assert.Contains("+BACK", phone.WaitFor("== LinkedPrinterPage"));
+            using var db = phone.Database();
+            Assert.Empty(db.Table<PrinterSetup>().ToList());
+        }
+
+        [Fact]
+        public void BrotherSettingsDownloadTheFilesAndSendThem()
+        {
+            using var cloud = new CloudJobTests.Cloud();
+            using var phone = new PhoneProcess(cloud.Server, WithBrother(paired: true));
+            SaveBrother(phone);
+            phone.Tap("cogwhite");
+            phone.Tap("Brother printer settings");
+
+            phone.Tap("Download Brother files");
+            phone.WaitFor("3 of 3");
+            phone.Tap("Send Config file to printer");
+            phone.WaitFor("Reboot Command sent");
+            phone.Tap("Send Zebra file to printer");
+
+            var capture = BrotherCapture(phone, "^JUF");
+            Assert.Contains("Bratero config v3\r\n^XA^MNW^MD15^XZ\r\n~JR\r\n^XA^JUF^MNY^MD8^XZ", capture);
+        }
+
+        [Fact]
+        public void ResetPrinterSendsTheConfig()
+        {
+            using var cloud = new CloudJobTests.Cloud();
+            using var phone = new PhoneProcess(cloud.Server, WithBrother(paired: true));
+            SaveBrother(phone);
+            phone.Tap("cogwhite");
+            phone.Tap("General Maintenance");
+            phone.Tap("print This will completely");
+            phone.Tap("Reset Printer");
+            phone.Tap("Yes");
+
+            Assert.Contains("Bratero config v3\r\n^XA^MNW^XZ", BrotherCapture(phone, "^MNW"));
+            Assert.Contains("== ResetPrinterPage", phone.WaitFor("== ResetPrinterPage"));
+        }
+    }
+}
