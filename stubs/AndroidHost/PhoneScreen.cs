@@ -248,8 +248,9 @@ namespace AndroidStandIn
         {
             if (element is SharedClasses.CustomControls.Icon icon) return Path.GetFileNameWithoutExtension(icon.IconFilePath ?? "").Split('.').LastOrDefault();
             if (element is Label label) return label.Text;
-            var texts = ((IElementController)element).LogicalChildren.OfType<Element>().SelectMany(Flatten).OfType<Label>().Where(l => l.IsVisible).Select(l => l.Text).Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Length > 60 ? t.Substring(0, 57) + "..." : t);
-            var icons = ((IElementController)element).LogicalChildren.OfType<Element>().SelectMany(Flatten).OfType<SharedClasses.CustomControls.Icon>().Select(i => Describe(i));
+            var inside = ((IElementController)element).LogicalChildren.SelectMany(Flatten).ToList();
+            var texts = inside.OfType<Label>().Where(l => l.IsVisible).Select(l => l.Text).Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Length > 60 ? t.Substring(0, 57) + "..." : t);
+            var icons = inside.OfType<SharedClasses.CustomControls.Icon>().Select(i => Describe(i));
             return string.Join(" ", icons.Concat(texts).Take(3));
         }
 

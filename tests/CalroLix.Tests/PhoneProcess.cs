@@ -110,10 +110,10 @@ namespace CalroLix.Tests
                 ?? throw new InvalidOperationException($"No input named '{text}' on the screen:\n{last}");
         }
 
-        /// <summary>What the printer received, waiting up to 30 seconds for the text to arrive.</summary>
-        public string WaitForCapture(string text)
+        /// <summary>What the printer (by default the paired ZQ310) received, waiting up to 30 seconds for the text to arrive.</summary>
+        public string WaitForCapture(string text, string mac = TestPhone.PrinterMac)
         {
-            var path = Path.Combine(Settings.CaptureFolder, TestPhone.PrinterMac.Replace(':', '-') + ".prn");
+            var path = Path.Combine(Settings.CaptureFolder, mac.Replace(':', '-') + ".prn");
             var until = DateTime.Now.AddSeconds(30);
             string capture;
             while (!(capture = File.Exists(path) ? File.ReadAllText(path) : "").Contains(text) && DateTime.Now < until) Thread.Sleep(200);

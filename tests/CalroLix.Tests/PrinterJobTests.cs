@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using AndroidStandIn;
 using SharedClasses.Model;
@@ -18,13 +17,6 @@ namespace CalroLix.Tests
             new PrinterSettings { Name = "TD-2120N", Mac = BrotherMac, Paired = paired },
         });
 
-        private static string BrotherCapture(PhoneProcess phone, string text)
-        {
-            var path = Path.Combine(phone.Settings.CaptureFolder, BrotherMac.Replace(':', '-') + ".prn");
-            for (int i = 0; i < 150 && !(File.Exists(path) && File.ReadAllText(path).Contains(text)); i++) System.Threading.Thread.Sleep(200);
-            return File.Exists(path) ? File.ReadAllText(path) : "";
-        }
-
         /// <summary>Logs in and saves the paired Brother printer as the active one.</summary>
         private static void SaveBrother(PhoneProcess phone)
         {
@@ -33,7 +25,7 @@ namespace CalroLix.Tests
             phone.Tap("TD-2120N");
             phone.Tap("Save");
             // The save checks the printer's media settings, then reboots it.
-            BrotherCapture(phone, "~JR");
+            phone.WaitForCapture("~JR", BrotherMac);
         }
 
         [Fact]
@@ -78,11 +70,11 @@ namespace CalroLix.Tests
             using var cloud = new CloudJobTests.Cloud();
             using var phone = new PhoneProcess(cloud.Server, WithBrother(paired: true));
             SaveBrother(phone);
-            Assert.Equal("^XA^HH^XZ\r\n~JR\r\n", BrotherCapture(phone, "~JR"));
+            Assert.Equal("^XA^HH^XZ\r\n~JR\r\n", phone.WaitForCapture("~JR", BrotherMac));
             phone.Tap("printsettings TD-2120N");
 
             phone.Tap("Test");
-            Assert.Contains("^PQ1^XZ", BrotherCapture(phone, "^PQ1^XZ"));
+            Assert.Contains("^PQ1^XZ", phone.WaitForCapture("^PQ1^XZ", BrotherMac));
             phone.Tap("Delete Printer");
             phone.Tap("Yes, Delete");
 
@@ -106,7 +98,7 @@ namespace CalroLix.Tests
             phone.WaitFor("Reboot Command sent");
             phone.Tap("Send Zebra file to printer");
 
-            var capture = BrotherCapture(phone, "^JUF");
+            var capture = phone.WaitForCapture("^JUF", BrotherMac);
             Assert.Contains("Bratero config v3\r\n^XA^MNW^MD15^XZ\r\n~JR\r\n^XA^JUF^MNY^MD8^XZ", capture);
         }
 
@@ -122,7 +114,7 @@ namespace CalroLix.Tests
             phone.Tap("Reset Printer");
             phone.Tap("Yes");
 
-            Assert.Contains("Bratero config v3\r\n^XA^MNW^XZ", BrotherCapture(phone, "^MNW"));
+            Assert.Contains("Bratero config v3\r\n^XA^MNW^XZ", phone.WaitForCapture("^MNW", BrotherMac));
             Assert.Contains("== ResetPrinterPage", phone.WaitFor("== ResetPrinterPage"));
         }
     }
