@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Xamarin.Forms;
@@ -192,7 +193,7 @@ namespace Xamarin.Essentials
         public static Task ComposeAsync(EmailMessage message)
         {
             PhoneState.Mails.Add(message);
-            PhoneState.Raise("mail " + message.Subject);
+            PhoneState.Raise($"mail {message.Subject} [{string.Join(" | ", message.Attachments.Select(a => Path.GetFileName(a.FullPath)))}]");
             return Task.CompletedTask;
         }
     }

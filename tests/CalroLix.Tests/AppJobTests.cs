@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using SharedClasses;
 using SharedClasses.Model;
@@ -47,7 +48,7 @@ namespace CalroLix.Tests
         }
 
         [Fact]
-        public void SettingsTilesOpenTheirPages()
+        public void SettingsTilesOpenTheirPagesAndLogsAreMailed()
         {
             using var cloud = new CloudJobTests.Cloud();
             using var phone = new PhoneProcess(cloud.Server);
@@ -60,6 +61,9 @@ namespace CalroLix.Tests
                 phone.Tap("home");
                 phone.WaitFor("== MainPage");
             }
+            File.WriteAllText(Path.Combine(phone.Settings.DataFolder, "LabelView.csv"), "page,time\n");
+            phone.Tap("cogblue");
+            Assert.Contains("mail Flex Logs [LabelView.csv]", phone.Tap("Mail Logs"));
         }
 
         [Fact]

@@ -116,6 +116,8 @@ namespace CalroLix.Tests
 
             Assert.Contains("Bratero config v3\r\n^XA^MNW^XZ", phone.WaitForCapture("^MNW", BrotherMac));
             Assert.Contains("== ResetPrinterPage", phone.WaitFor("== ResetPrinterPage"));
+            using var db = phone.Database();
+            Assert.Equal("3", db.ExecuteScalar<string>("select ConfigVersion from PrinterConfigSetup where MacAddress = ?", BrotherMac));
         }
     }
 }

@@ -31,7 +31,8 @@ namespace SharedClasses.DataSources
 
         /// <summary>
         /// Each async operation has its own gate, so two different kinds of operation can still run
-        /// at the same time on separate connections.
+        /// at the same time. sqlite-net hands every SQLiteAsyncConnection on the same path one pooled
+        /// connection, so none of them closes it: a close would cut off the operations still using it.
         /// </summary>
         private readonly SemaphoreSlim _semaphoreSlim = new SemaphoreSlim(initialCount: 1, maxCount: 1);
         private readonly SemaphoreSlim _semaphoreSlimTbl = new SemaphoreSlim(initialCount: 1, maxCount: 1);
@@ -206,9 +207,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                // Closing in finally and then releasing the semaphore keeps the next waiter from
-                // opening a connection while this one is still open.
-                await connection.CloseAsync();
                 _semaphoreSlim.Release();
             }
             return result;
@@ -229,7 +227,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreSlimTbl.Release();
             }
             return result;
@@ -250,7 +247,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreSlimSbAll.Release();
             }
             return resultCount;
@@ -272,7 +268,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreSlimSbDrop.Release();
             }
         }
@@ -293,7 +288,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreSlimUpd.Release();
             }
             return resultCount;
@@ -313,7 +307,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreSlimUpdAll.Release();
             }
             return resultCount;
@@ -333,7 +326,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreSlimSb.Release();
             }
             return resultCount;
@@ -353,7 +345,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreTblInfo.Release();
             }
             return tabInfo;
@@ -374,7 +365,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreExecute.Release();
             }
         }
@@ -393,10 +383,6 @@ namespace SharedClasses.DataSources
             {
                 return -999;
             }
-            finally
-            {
-                await connection.CloseAsync();
-            }
         }
 
         internal async Task<T> FindAsyncWithQuery<T>(string v, params object[] arg) where T : new()
@@ -413,7 +399,6 @@ namespace SharedClasses.DataSources
             }
             finally
             {
-                await connection.CloseAsync();
                 _semaphoreFndQuery.Release();
             }
             return default;
