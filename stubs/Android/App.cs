@@ -314,7 +314,6 @@ namespace Android.App
             public Builder SetTitle(string title) { dialog.SetTitle(title); return this; }
             public Builder SetMessage(string message) { dialog.SetMessage(message); return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton(text, handler); return this; }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton2(text, handler); return this; }
             public AlertDialog Create() => dialog;
         }
     }

@@ -136,7 +136,6 @@ namespace Xamarin.Essentials
 
     public class DisplayInfoChangedEventArgs : EventArgs
     {
-        public DisplayInfoChangedEventArgs(DisplayInfo displayInfo) => DisplayInfo = displayInfo;
         public DisplayInfo DisplayInfo { get; }
     }
 
@@ -144,14 +143,8 @@ namespace Xamarin.Essentials
     {
         public static bool KeepScreenOn { get; set; }
         public static DisplayInfo MainDisplayInfo => PhoneState.Display;
-        public static event EventHandler<DisplayInfoChangedEventArgs> MainDisplayInfoChanged;
-
-        /// <summary>Called by the phone stand-in when the screen turns.</summary>
-        public static void Rotate(DisplayInfo info)
-        {
-            PhoneState.Display = info;
-            MainDisplayInfoChanged?.Invoke(null, new DisplayInfoChangedEventArgs(info));
-        }
+        /// <summary>The stand-in's screen never turns, so this is never raised.</summary>
+        public static event EventHandler<DisplayInfoChangedEventArgs> MainDisplayInfoChanged { add { } remove { } }
     }
 
     public static class VersionTracking
