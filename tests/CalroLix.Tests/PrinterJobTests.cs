@@ -17,15 +17,18 @@ namespace CalroLix.Tests
             new PrinterSettings { Name = "TD-2120N", Mac = BrotherMac, Paired = paired },
         });
 
-        /// <summary>Logs in and saves the paired Brother printer as the active one.</summary>
+        /// <summary>Logs in with the Zebra printer, then saves the paired Brother printer as the active one.</summary>
         private static void SaveBrother(PhoneProcess phone)
         {
-            phone.LogIn("KITCHEN1", "chef", "soup123");
+            phone.LogInWithPrinter();
+            phone.Tap("cogblue");
+            phone.Tap("print Printer Settings");
             phone.Tap("+BACK");
             phone.Tap("TD-2120N");
             phone.Tap("Save");
             // The save checks the printer's media settings, then reboots it.
             phone.WaitForCapture("~JR", BrotherMac);
+            phone.WaitFor("printsettings TD-2120N");
         }
 
         [Fact]
@@ -40,10 +43,18 @@ namespace CalroLix.Tests
             cafe.LogIn("CAFE2", "barista", "latte9");
 
             cafe.Tap("Demo");
+            cafe.Tap("Labels");
+            cafe.Tap("LEMONADE");
+            cafe.WaitFor("Initials");
+            cafe.Do("type 9 PC");
+            cafe.Do("tap 6");
 
-            Assert.Contains("== MainPage", cafe.WaitFor("== MainPage"));
+            Assert.Contains("Flex Demo Label Printing", cafe.WaitFor("Flex Demo Label Printing"));
+            cafe.Do("answer Ok");
+            cafe.WaitFor("== LabelPage");
             using var db = cafe.Database();
             Assert.Equal("Demo", db.Table<PrinterSetup>().Single(p => p.IsActive == 1).PrinterName);
+            Assert.Equal("LEMONADE", db.Table<LabelHistory>().Single().PrimaryDescription.ToUpperInvariant());
         }
 
         [Fact]
@@ -71,6 +82,16 @@ namespace CalroLix.Tests
             using var phone = new PhoneProcess(cloud.Server, WithBrother(paired: true));
             SaveBrother(phone);
             Assert.Equal("^XA^HH^XZ\r\n~JR\r\n", phone.WaitForCapture("~JR", BrotherMac));
+            // Labels go to the printer saved last.
+            phone.Tap("home");
+            phone.Tap("Labels");
+            phone.Tap("CHICKEN SOUP");
+            phone.WaitFor("Initials");
+            phone.Do("type 9 PC");
+            phone.Do("tap 6");
+            Assert.Contains("^FDCHICKEN SOUP^FS", phone.WaitForCapture("CHICKEN SOUP", BrotherMac));
+            phone.Tap("cogwhite");
+            phone.Tap("print Printer Settings");
             phone.Tap("printsettings TD-2120N");
 
             phone.Tap("Test");
@@ -80,7 +101,7 @@ namespace CalroLix.Tests
 
             Assert.Contains("+BACK", phone.WaitFor("== LinkedPrinterPage"));
             using var db = phone.Database();
-            Assert.Empty(db.Table<PrinterSetup>().ToList());
+            Assert.Equal("ZQ310", db.Table<PrinterSetup>().Single().PrinterName);
         }
 
         [Fact]
@@ -93,7 +114,7 @@ namespace CalroLix.Tests
             phone.Tap("Brother printer settings");
 
             phone.Tap("Download Brother files");
-            phone.WaitFor("3 of 3");
+            Assert.Contains("1 of 3: 36 bytes. 2 of 3: 5 bytes. 3 of 3: 20 bytes.", phone.WaitFor("3 of 3"));
             phone.Tap("Send Config file to printer");
             phone.WaitFor("Reboot Command sent");
             phone.Tap("Send Zebra file to printer");

@@ -80,13 +80,14 @@ namespace CalroLix.DataSources
         }
 
         /// <summary>
-        /// Upserts by MAC address and always makes this printer active, without clearing other
-        /// active flags; returns an empty string for null.
+        /// Upserts by MAC address and makes this printer the only active one; returns an empty
+        /// string for null.
         /// </summary>
         public static string UpdatePrinter(PrinterSetup psd)
         {
             string retVal = string.Empty;
             if (psd != null) {
+                ResetPrinterActiveStatus();
                 using (SQLiteConnection db = new SQLiteConnection(DBConnections.DbPath))
                 {
                     int p = db.Table<PrinterSetup>().Count(ps => ps.MacAddress == psd.MacAddress);

@@ -164,6 +164,7 @@ namespace CalroLix.DataSources
                     reprintItem.ImgStr=reprintItem.IconName.SetImageSource();
                     reprintItem.Color = reprintItem.Color.SetHashForMissingHexacode();
                     GetDescription(reprintItem, sortOrder);
+                    reprintItem.InstanceInfo = GetReprintInstances(reprintItem.FoodItemId);
                 } 
 
                

@@ -132,6 +132,13 @@ namespace SharedClasses.Model
             }
 
             currentShiftItem = GetCurrentShiftItem(shiftScheduleItems);
+            // Before the first shift's start, the last shift, begun the day before, is still the
+            // current one when it runs into the first shift's start, which is today.
+            if (!lastShiftItem.UseStartDate && TimeSpan.TryParse(firstShift.StartTime, out ts) && dt.TimeOfDay < ts)
+            {
+                currentShiftItem = shiftScheduleItems.Last();
+                currentShiftItem.ExpiryDateTime = GetDateTime(dt.Year, dt.Month, dt.Day, ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds);
+            }
             if (numShift > 1)
             {
                 RemainingShiftLogic(shiftScheduleItems, numShift);

@@ -164,7 +164,7 @@ namespace SharedClasses.ViewModel
             {
                 field.Append("^A0").Append(orientation).Append(',').Append(size).Append(',').Append(size);
             }
-            return field.Append("^FH^FD").Append(text).Append("^FS").ToString();
+            return field.Append("^FD").Append(text).Append("^FS").ToString();
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace SharedClasses.Utilities
     {
         private IRestCall restCall;
         /// <summary>
-        /// Set only where the caller reads it; FileCheck itself never assigns it.
+        /// The size in bytes of the latest successful download.
         /// </summary>
         public long totalFileSize;
         private readonly string FolderName = "BrotherFiles";
@@ -81,6 +81,8 @@ namespace SharedClasses.Utilities
                     {
                         throw new Exception("No data returned, unable to save file");
                     }
+
+                    totalFileSize = t.Length;
 
                     await File.WriteAllBytesAsync(FolderPath + "/" + filename, t).ConfigureAwait(true);
                 }

@@ -629,12 +629,12 @@ namespace SharedClasses.ViewModel
         private async Task ExecutePrint(List<UIBatchFoodItemModel> batchFoodItemList)
         {
             sb.Clear();
-            var bl = new BuildLabel();
             if (_foodItemsDisplay == null) { _foodItemsDisplay = new FoodItemsDisplay(); }
             foreach (var foodItemModel in batchFoodItemList)
             {
                 if (foodItemModel.Quantity > 0)
                 {
+                    var bl = new BuildLabel();
                     _foodItemsDisplay.FoodItemId = foodItemModel.FoodItemID;
                     _foodItemsDisplay.LabelTemplateId = 0;
                     _foodItemsDisplay.LabelTypeId = 0;
@@ -740,7 +740,7 @@ namespace SharedClasses.ViewModel
             {
                 // The location is looked up once and reused for later labels.
                 location ??= LocationDataSource.GetLocation();
-                custom ??= BuildCustomString(PromptFieldContent);
+                custom = BuildCustomString(PromptFieldContent);
                 if (AppSettings.UserSession != null)
                 {
                     var labelHistory = new LabelHistory()
