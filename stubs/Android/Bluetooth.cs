@@ -3,7 +3,7 @@
 // receives is appended to <CaptureFolder>/<MAC>.prn, and it answers what it received: a status
 // reply to ~HS, the media settings (holding the version of the last config file sent) to ^HH,
 // a 32-byte acknowledgement after a firmware file ("!FW <version>" first line), and ~JR reboots
-// it, which drops the link.
+// it: the write that carries it goes through, the next read or write on that link fails.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -145,6 +145,9 @@ namespace Android.Bluetooth
         public Stream Input { get; }
         public bool Dropped { get; private set; }
 
+        /// <summary>Set by a reboot command: the write that carried it and its flush go through, the next read or write fails.</summary>
+        public bool Rebooting { get; set; }
+
         public void Drop() => Dropped = true;
 
         private class LinkStream : Stream
@@ -157,6 +160,7 @@ namespace Android.Bluetooth
 
             public override void Write(byte[] buffer, int offset, int count)
             {
+                if (link.Rebooting) link.Drop();
                 if (link.Dropped) throw new Java.IO.IOException("Broken pipe");
                 foreach (var reply in printer.Receive(buffer.AsSpan(offset, count).ToArray(), link)) link.Replies.Add(reply);
             }
@@ -164,6 +168,7 @@ namespace Android.Bluetooth
             /// <summary>Waits up to three seconds for a reply; none, or a dropped link, reads 0 bytes.</summary>
             public override int Read(byte[] buffer, int offset, int count)
             {
+                if (link.Rebooting) link.Drop();
                 if (pending.Length == 0 && !link.Dropped && link.Replies.TryTake(out var reply, 3000)) pending = reply;
                 int n = Math.Min(count, pending.Length);
                 Array.Copy(pending, 0, buffer, offset, n);
@@ -224,7 +229,7 @@ namespace AndroidStandIn
             if (config >= 0) ConfigVersion = text.Substring(config + 16).Split('\r', '\n', '\0')[0].Trim();
             if (text.Contains("~HS")) replies.Add(Encoding.UTF8.GetBytes($"{settings.Name}\r\nProgVer: {settings.Firmware}\r\n"));
             if (text.Contains("^HH")) replies.Add(Encoding.UTF8.GetBytes($"MEDIA\0Bratero config v{ConfigVersion}\0DARKNESS 10\0"));
-            if (text.Contains("~JR")) link.Drop();
+            if (text.Contains("~JR")) link.Rebooting = true;
             return replies;
         }
     }

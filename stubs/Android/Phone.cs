@@ -36,7 +36,9 @@ namespace AndroidStandIn
         public string CaptureFolder { get; set; } = "phone-data/printers";
         /// <summary>How long discovery takes to report each unpaired printer.</summary>
         public int DiscoveryMilliseconds { get; set; } = 500;
-        public List<PrinterSettings> Printers { get; set; } = new List<PrinterSettings>();
+        /// <summary>One paired ZQ310 unless the settings file lists the printers.</summary>
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
+        public List<PrinterSettings> Printers { get; set; } = new List<PrinterSettings> { new PrinterSettings { Name = "ZQ310", Mac = "00:11:22:33:44:55" } };
 
         public static PhoneSettings Load(string path) =>
             path != null && File.Exists(path) ? JsonConvert.DeserializeObject<PhoneSettings>(File.ReadAllText(path)) : new PhoneSettings();

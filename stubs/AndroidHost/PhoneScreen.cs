@@ -1,5 +1,5 @@
 // The phone's screen: shows the current page as text (title, then each visible label, entry,
-// picker, switch, button, tappable view and list item, numbered where it takes input), the
+// picker, slider, switch, button, tappable view and list item, numbered where it takes input), the
 // dialogs, alerts and toasts as they come, and takes the user's commands on the real Forms
 // elements: tap N, type N <text>, pick N <item>, toggle N, back, answer <button>, wait <seconds>,
 // screen; and the phone's own: sleep and resume (the app leaves and comes back to the screen),
@@ -188,6 +188,9 @@ namespace AndroidStandIn
                 case Picker picker:
                     text.AppendLine($"[{Target("pick", picker, value => Pick(picker, value))}] (picker) {picker.Title}: {PickerText(picker, picker.SelectedItem)}");
                     return;
+                case Slider slider:
+                    text.AppendLine($"[{Target("type", slider, value => slider.Value = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture))}] (slider) {slider.Minimum}-{slider.Maximum}: {slider.Value}");
+                    return;
                 case Switch toggle:
                     text.AppendLine($"[{Target("toggle", toggle, _ => toggle.IsToggled = !toggle.IsToggled)}] (switch) {(toggle.IsToggled ? "on" : "off")}");
                     return;
@@ -332,7 +335,7 @@ namespace AndroidStandIn
                     Phone.Run(() =>
                     {
                         Activity.PerformUserInteraction();
-                        target.Act(parts.Length > 2 ? parts[2] : null);
+                        target.Act(parts.Length > 2 ? parts[2] : "");
                     });
                     break;
                 default:
