@@ -223,8 +223,6 @@ namespace Android.App
 
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
 
-        public bool IsFinishing { get; private set; }
-
         /// <summary>What Android does when it starts the activity.</summary>
         public void PerformCreate(Bundle savedInstanceState)
         {
@@ -252,7 +250,6 @@ namespace Android.App
 
         public void Finish()
         {
-            IsFinishing = true;
             OnDestroy();
         }
     }

@@ -232,19 +232,13 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
-        public static Context Context { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
-            Context = activity;
             Device.PlatformServices = new Platform.Android.PhonePlatformServices();
             Device.Info = new Platform.Android.PhoneDeviceInfo();
             Device.SetIdiom(Phone.Settings.ScreenWidthPixels / Phone.Settings.Density < 600 ? TargetIdiom.Phone : TargetIdiom.Tablet);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.PhoneSystemResources>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
     }
 

@@ -67,11 +67,9 @@ namespace AndroidStandIn
         {
             var subscriber = new object();
             Phone.Toasted += text => current.notify("toast: " + text);
-            Phone.DialogShown += dialog => current.AddDialog(dialog, $"dialog: {dialog.Title}: {dialog.Message} [{string.Join(" | ", dialog.Buttons)}]");
-            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) =>
-                current.AddDialog(args, $"alert: {args.Title}: {args.Message} [{string.Join(" | ", new[] { args.Accept, args.Cancel }.Where(b => b != null))}]"));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, args) =>
-                current.AddDialog(args, $"choose: {args.Title} [{string.Join(" | ", args.Buttons.Concat(new[] { args.Destruction, args.Cancel }).Where(b => b != null))}]"));
+            Phone.DialogShown += dialog => current.AddDialog(dialog);
+            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => current.AddDialog(args));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, args) => current.AddDialog(args));
             PhoneState.Changed += (sender, what) => current.notify(what);
             SKCanvasView.Painted += (sender, image) =>
             {
@@ -81,10 +79,10 @@ namespace AndroidStandIn
             };
         }
 
-        private void AddDialog(object dialog, string text)
+        private void AddDialog(object dialog)
         {
             lock (dialogs) dialogs.Add(dialog);
-            notify(text);
+            notify(DialogText(dialog));
         }
 
         /// <summary>Waits until the UI thread has nothing left to do.</summary>
@@ -95,15 +93,6 @@ namespace AndroidStandIn
                 Phone.Run(() => { });
                 Thread.Sleep(100);
             }
-        }
-
-        /// <summary>Waits up to the timeout for the screen to show the text; returns the screen.</summary>
-        public string WaitFor(string text, int seconds = 20)
-        {
-            var until = DateTime.Now.AddSeconds(seconds);
-            string screen;
-            while (!(screen = Show()).Contains(text) && DateTime.Now < until) Thread.Sleep(200);
-            return screen;
         }
 
         public Page CurrentPage

@@ -21,8 +21,7 @@ namespace FFImageLoading.Forms.Platform
 {
     public static class CachedImageRenderer
     {
-        public static bool Initialized { get; private set; }
-
-        public static void Init(bool? enableFastRenderer) => Initialized = true;
+        /// <summary>Nothing to set up: the stand-in view draws nothing.</summary>
+        public static void Init(bool? enableFastRenderer) { }
     }
 }

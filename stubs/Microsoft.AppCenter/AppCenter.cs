@@ -40,11 +40,11 @@ namespace Microsoft.AppCenter.Crashes
 
     public class ErrorAttachmentLog
     {
-        public string Text { get; private set; }
         public string FileName { get; private set; }
 
+        /// <summary>The log names each attachment; its text is not kept.</summary>
         public static ErrorAttachmentLog AttachmentWithText(string text, string fileName) =>
-            new ErrorAttachmentLog { Text = text, FileName = fileName };
+            new ErrorAttachmentLog { FileName = fileName };
     }
 
     public delegate bool ShouldProcessErrorReportCallback(ErrorReport report);

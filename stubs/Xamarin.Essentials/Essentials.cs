@@ -17,7 +17,7 @@ namespace Xamarin.Essentials
     public enum DisplayOrientation { Unknown, Portrait, Landscape }
     public enum BrowserLaunchMode { SystemPreferred, External }
 
-    /// <summary>The values the phone stand-in sets: network, screen, version, permission answers, and what the app opened.</summary>
+    /// <summary>The values the phone stand-in sets: network, screen, version, permission answers; Changed tells what the app opened.</summary>
     public static class PhoneState
     {
         public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet;
@@ -25,18 +25,14 @@ namespace Xamarin.Essentials
         public static string Version { get; set; } = "1.0";
         public static string Build { get; set; } = "1";
         public static PermissionStatus PhonePermission { get; set; } = PermissionStatus.Granted;
-        public static List<string> Opened { get; } = new List<string>();
-        public static List<EmailMessage> Mails { get; } = new List<EmailMessage>();
         public static event EventHandler<string> Changed;
         internal static void Raise(string what) => Changed?.Invoke(null, what);
     }
 
     public static class Platform
     {
-        public static bool Initialized { get; private set; }
-
-        /// <summary>Called by the Android head with its activity and saved state.</summary>
-        public static void Init(object activity, object bundle) => Initialized = true;
+        /// <summary>Called by the Android head with its activity and saved state; nothing to set up off the phone.</summary>
+        public static void Init(object activity, object bundle) { }
     }
 
     public static class Preferences
@@ -74,12 +70,10 @@ namespace Xamarin.Essentials
 
         public static string Get(string key, string defaultValue) => Read(key, defaultValue, t => t);
         public static int Get(string key, int defaultValue) => Read(key, defaultValue, t => int.Parse(t, CultureInfo.InvariantCulture));
-        public static bool Get(string key, bool defaultValue) => Read(key, defaultValue, bool.Parse);
         // A DateTime is kept as its binary form, as the phone's preferences keep it.
         public static DateTime Get(string key, DateTime defaultValue) => Read(key, defaultValue, t => DateTime.FromBinary(long.Parse(t, CultureInfo.InvariantCulture)));
         public static void Set(string key, string value) => Write(key, value);
         public static void Set(string key, int value) => Write(key, value.ToString(CultureInfo.InvariantCulture));
-        public static void Set(string key, bool value) => Write(key, value.ToString());
         public static void Set(string key, DateTime value) => Write(key, value.ToBinary().ToString(CultureInfo.InvariantCulture));
         public static void Remove(string key) => Write(key, null);
 
@@ -157,7 +151,6 @@ namespace Xamarin.Essentials
     {
         public static Task OpenAsync(Uri uri)
         {
-            PhoneState.Opened.Add(uri.ToString());
             PhoneState.Raise("open " + uri);
             return Task.CompletedTask;
         }
@@ -185,7 +178,6 @@ namespace Xamarin.Essentials
     {
         public static Task ComposeAsync(EmailMessage message)
         {
-            PhoneState.Mails.Add(message);
             PhoneState.Raise($"mail {message.Subject} [{string.Join(" | ", message.Attachments.Select(a => Path.GetFileName(a.FullPath)))}]");
             return Task.CompletedTask;
         }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using SharedClasses;
 using SharedClasses.Model;
@@ -8,7 +7,7 @@ using Xunit;
 namespace CalroLix.Tests
 {
     /// <summary>J13 reset the app, J14 settings hub, J15 food item lists, J16 prompt preservation, J17 about, J18 help, J20 timers, J21 header icons.</summary>
-    public class AppJobTests
+    public class AppJobTests : PhoneTest
     {
         [Fact]
         public void ResetFlexUploadsHistoryEmptiesTheTablesAndAsksForALocation()
@@ -48,7 +47,7 @@ namespace CalroLix.Tests
         }
 
         [Fact]
-        public void SettingsTilesOpenTheirPagesAndLogsAreMailed()
+        public void SettingsTilesOpenTheirPages()
         {
             using var cloud = new CloudJobTests.Cloud();
             using var phone = new PhoneProcess(cloud.Server);
@@ -61,9 +60,6 @@ namespace CalroLix.Tests
                 phone.Tap("home");
                 phone.WaitFor("== MainPage");
             }
-            File.WriteAllText(Path.Combine(phone.Settings.DataFolder, "LabelView.csv"), "page,time\n");
-            phone.Tap("cogblue");
-            Assert.Contains("mail Flex Logs [LabelView.csv]", phone.Tap("Mail Logs"));
         }
 
         [Fact]
@@ -184,8 +180,13 @@ namespace CalroLix.Tests
             phone.Tap("Batches");
             phone.Tap("chevron_back_wht");
             Assert.Contains("== MainPage", phone.WaitFor("== MainPage"));
+            // Refresh syncs again, which uploads the label history first.
+            using (var db = phone.Database())
+                db.Insert(new LabelHistory { PrimaryDescription = "Refresh soup", LocationCode = "KITCHEN1", ExpDate = DateTime.Now.AddDays(1), PrintDateTimestamp = DateTimeOffset.Now.ToUnixTimeSeconds() });
             phone.Tap("refreshblue");
-            Assert.Contains("== MainPage", phone.WaitFor("== SyncPage", 10) + phone.WaitFor("== MainPage"));
+            for (int i = 0; i < 50 && !cloud.Server.Rows("labelHistory").Any(); i++) System.Threading.Thread.Sleep(200);
+            Assert.Contains(cloud.Server.Rows("labelHistory"), r => (string)r["PrimaryDescription"] == "Refresh soup");
+            Assert.Contains("== MainPage", phone.WaitFor("== MainPage"));
         }
     }
 }

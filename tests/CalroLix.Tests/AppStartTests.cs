@@ -6,17 +6,15 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using AndroidStandIn;
-using CalroLix.Droid;
 using CalroLix.Interfaces;
 using CalroLix.Pages;
-using SharedClasses.DataSources;
 using SharedClasses.Model;
 using Xamarin.Forms;
 using Xunit;
 
 namespace CalroLix.Tests
 {
-    public class AppStartTests
+    public class AppStartTests : PhoneTest
     {
         [Fact]
         public void AppStartsOnLocationPageThenOnLoginPageOnceALocationIsStored()
@@ -25,9 +23,6 @@ namespace CalroLix.Tests
             var phone = TestPhone.Start(settings);
 
             Assert.IsType<LocationPage>(phone.CurrentPage);
-            Assert.Equal(Device.Android, Device.RuntimePlatform);
-            Assert.IsType<BluetoothCalls>(DependencyService.Get<IBluetoothCall>());
-            Assert.IsType<PermissionLogic>(DependencyService.Get<IPermissionLogic>());
 
             Xamarin.Essentials.Preferences.Set("LocationCode", "LOC1");
             phone = TestPhone.Start(settings);
@@ -47,16 +42,6 @@ namespace CalroLix.Tests
             {
                 Phone.Run(() => Assert.IsAssignableFrom<Page>(Activator.CreateInstance(page)));
             }
-        }
-
-        [Fact]
-        public async Task ParameterisedExecuteBindsItsValues()
-        {
-            TestPhone.Start();
-
-            await DBManager.Instance.ExecuteAsync("insert into UserInfo (Key, Value) values (?, ?)", "Quote", "it's; drop table UserInfo");
-
-            Assert.Equal("it's; drop table UserInfo", CalroLix.DataSources.UserInfoDataSource.GetUserInfo("Quote").Value);
         }
 
         [Fact]

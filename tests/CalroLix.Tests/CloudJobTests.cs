@@ -8,7 +8,7 @@ using Xunit;
 namespace CalroLix.Tests
 {
     /// <summary>J2 choose location, J3 log in, J4 sync, J19 log out, from the app's start against the cloud stand-in.</summary>
-    public class CloudJobTests
+    public class CloudJobTests : PhoneTest
     {
         [Fact]
         public void LocationCodeIsCheckedByTheCloud()
@@ -92,7 +92,7 @@ namespace CalroLix.Tests
         internal sealed class Cloud : IDisposable
         {
             public Cloud(string url = "http://127.0.0.1:0", string store = null) =>
-                Server = CloudService.CloudServer.Start(url, store ?? Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N")));
+                Server = CloudService.CloudServer.Start(url, store ?? TestPhone.Folder());
 
             public CloudService.CloudServer Server { get; }
 

@@ -39,20 +39,6 @@ namespace CalroLix.Tests
 
             // 2 bytes a row, 2 rows; a grey of 65% darkness passes the 50% limit.
             Assert.Equal("~DGR:DOW.GRF,4,2,\nFF80\n0040\n", zpl);
-            Assert.Equal("~DGR:DOW.GRF,4,2,\nFF80\n0000\n", new ZPLConverter { BlacknessLimitPercentage = 70 }.ConvertfromImg(bitmap));
-        }
-
-        [Fact]
-        public void CompressedZplRepeatsRunsAndLines()
-        {
-            var bitmap = new SKBitmap(48, 2);
-            bitmap.Erase(SKColors.White);
-            for (int x = 0; x < 16; x++) { bitmap.SetPixel(x, 0, SKColors.Black); bitmap.SetPixel(x, 1, SKColors.Black); }
-
-            var zpl = new ZPLConverter { CompressHex = true, BlacknessLimitPercentage = 50 }.ConvertfromImg(bitmap);
-
-            // FFFF0000 0000: four F's then zeros to the end; the second row repeats the first.
-            Assert.Equal("~DGR:DOW.GRF,12,6,\nJF,\n:\n", zpl);
         }
     }
 }

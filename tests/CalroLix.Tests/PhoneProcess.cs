@@ -24,7 +24,7 @@ namespace CalroLix.Tests
         public PhoneProcess(CloudService.CloudServer cloud, PhoneSettings settings = null)
         {
             Settings = settings ?? TestPhone.Settings();
-            var file = Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N") + ".json");
+            var file = Path.Combine(TestPhone.Folder(), "phone.json");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, JsonConvert.SerializeObject(Settings));
             var start = new ProcessStartInfo("dotnet", $"\"{Program}\" \"{file}\"")

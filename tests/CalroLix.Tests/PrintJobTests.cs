@@ -9,7 +9,7 @@ using Xunit;
 namespace CalroLix.Tests
 {
     /// <summary>J5 print a food label, J6 print a batch, J7 reprint, and the label rules they rest on.</summary>
-    public class PrintJobTests
+    public class PrintJobTests : PhoneTest
     {
         [Fact]
         public void PrintAFoodLabel()

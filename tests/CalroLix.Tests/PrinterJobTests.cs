@@ -7,7 +7,7 @@ using Xunit;
 namespace CalroLix.Tests
 {
     /// <summary>J8 printer list, J9 add a printer, J10 edit/save/test/delete, J11 Brother settings, J12 reset printer.</summary>
-    public class PrinterJobTests
+    public class PrinterJobTests : PhoneTest
     {
         private const string BrotherMac = "00:11:22:33:44:66";
 
@@ -102,6 +102,7 @@ namespace CalroLix.Tests
             Assert.Contains("+BACK", phone.WaitFor("== LinkedPrinterPage"));
             using var db = phone.Database();
             Assert.Equal("ZQ310", db.Table<PrinterSetup>().Single().PrinterName);
+            Assert.Empty(db.Table<PrinterConfigSetup>().Where(c => c.MacAddress == BrotherMac).ToList());
         }
 
         [Fact]

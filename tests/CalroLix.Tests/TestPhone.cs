@@ -14,13 +14,50 @@ namespace CalroLix.Tests
     {
         public const string PrinterMac = "00:11:22:33:44:55";
 
-        public static PhoneSettings Settings(List<PrinterSettings> printers = null) => new PhoneSettings
+        private static readonly List<string> folders = new List<string>();
+
+        /// <summary>A new folder under the temp path, removed when the test ends.</summary>
+        public static string Folder()
         {
-            DataFolder = Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N")),
-            CaptureFolder = Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N"), "printers"),
-            Printers = printers ?? new List<PrinterSettings> { new PrinterSettings { Name = "ZQ310", Mac = PrinterMac } },
-        };
+            var folder = Path.Combine(Path.GetTempPath(), "calrolix-tests", Guid.NewGuid().ToString("N"));
+            folders.Add(folder);
+            return folder;
+        }
+
+        public static PhoneSettings Settings(List<PrinterSettings> printers = null)
+        {
+            var folder = Folder();
+            return new PhoneSettings
+            {
+                DataFolder = folder,
+                CaptureFolder = Path.Combine(folder, "printers"),
+                Printers = printers ?? new List<PrinterSettings> { new PrinterSettings { Name = "ZQ310", Mac = PrinterMac } },
+            };
+        }
 
         public static PhoneScreen Start(PhoneSettings settings = null) => PhoneScreen.Start(settings ?? Settings());
+
+        /// <summary>Removes the folders the test made.</summary>
+        public static void RemoveFolders()
+        {
+            foreach (var folder in folders)
+            {
+                try
+                {
+                    if (Directory.Exists(folder)) Directory.Delete(folder, true);
+                }
+                catch (IOException)
+                {
+                    // A file still held open by the app in this process stays until the run ends.
+                }
+            }
+            folders.Clear();
+        }
+    }
+
+    /// <summary>A test class whose tests start the phone or the cloud: each test removes its folders when it ends.</summary>
+    public abstract class PhoneTest : IDisposable
+    {
+        public void Dispose() => TestPhone.RemoveFolders();
     }
 }

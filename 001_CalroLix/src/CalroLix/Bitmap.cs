@@ -58,7 +58,20 @@ namespace CalroLix
             canvas.Restore();
         }
 
-        private static float Align(BitmapAlignment alignment, float start, float end, float size) =>
-            alignment == BitmapAlignment.Start ? start : alignment == BitmapAlignment.End ? end - size : (start + end - size) / 2;
+        private static float Align(BitmapAlignment alignment, float start, float end, float size)
+        {
+            if (alignment == BitmapAlignment.Start)
+            {
+                return start;
+            }
+            else if (alignment == BitmapAlignment.End)
+            {
+                return end - size;
+            }
+            else
+            {
+                return (start + end - size) / 2;
+            }
+        }
     }
 }

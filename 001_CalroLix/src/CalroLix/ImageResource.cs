@@ -13,7 +13,9 @@ namespace CalroLix
     {
         public string Source { get; set; }
 
-        public object ProvideValue(IServiceProvider serviceProvider) =>
-            Source == null ? null : ImageSource.FromResource(Source, typeof(ImageResource).Assembly);
+        public object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return Source == null ? null : ImageSource.FromResource(Source, typeof(ImageResource).Assembly);
+        }
     }
 }

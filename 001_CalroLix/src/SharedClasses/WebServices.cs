@@ -5,8 +5,8 @@ namespace SharedClasses
     internal class WebServices
     {
         /// <summary>
-        /// Only the production URL is returned by UrlAPI; this and the other alternate base URLs
-        /// are not read by any member shown here.
+        /// UrlAPI returns the CALROLIX_API_URL setting when it is set, else the production URL;
+        /// this and the other alternate base URLs are not read by any member shown here.
         /// </summary>
         private static readonly string stagingUrl = "https://api-staging.example/api/";
         private static readonly string productionUrl = "https://api.example/api/";

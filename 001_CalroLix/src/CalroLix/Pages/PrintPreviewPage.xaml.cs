@@ -6,12 +6,14 @@ using SharedClasses.Model;
 using SharedClasses.Utilities;
 using SharedClasses.ViewModel;
 using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Microsoft.AppCenter.Crashes;
 
 namespace CalroLix.Pages
 {

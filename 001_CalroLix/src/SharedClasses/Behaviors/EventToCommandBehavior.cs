@@ -20,10 +20,29 @@ namespace SharedClasses.Behaviors
         private Delegate handler;
         private EventInfo eventInfo;
 
-        public string EventName { get => (string)GetValue(EventNameProperty); set => SetValue(EventNameProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public IValueConverter Converter { get => (IValueConverter)GetValue(ConverterProperty); set => SetValue(ConverterProperty, value); }
+        public string EventName
+        {
+            get => (string)GetValue(EventNameProperty);
+            set => SetValue(EventNameProperty, value);
+        }
+
+        public ICommand Command
+        {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public object CommandParameter
+        {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
+        public IValueConverter Converter
+        {
+            get => (IValueConverter)GetValue(ConverterProperty);
+            set => SetValue(ConverterProperty, value);
+        }
 
         protected override void OnAttachedTo(View bindable)
         {
@@ -45,9 +64,15 @@ namespace SharedClasses.Behaviors
             base.OnDetachingFrom(bindable);
         }
 
-        private void OnViewBindingContextChanged(object sender, EventArgs e) => BindingContext = ((BindableObject)sender).BindingContext;
+        private void OnViewBindingContextChanged(object sender, EventArgs e)
+        {
+            BindingContext = ((BindableObject)sender).BindingContext;
+        }
 
-        private void OnEvent(object sender, object eventArgs) => OnInvoke(eventArgs);
+        private void OnEvent(object sender, object eventArgs)
+        {
+            OnInvoke(eventArgs);
+        }
 
         protected virtual void OnInvoke(object eventArgs)
         {

@@ -5,7 +5,8 @@ namespace SharedClasses.CustomControls
 {
     /// <summary>
     /// A frame that shows the embedded SVG named by IconFilePath (for example
-    /// "CalroLix.Images.Icons.home.svg"), tinted by Color.
+    /// "CalroLix.Images.Icons.home.svg"). Color is kept for the pages that set it; the image is
+    /// drawn in its own colours.
     /// </summary>
     public class Icon : Frame
     {

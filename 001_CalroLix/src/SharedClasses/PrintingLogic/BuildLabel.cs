@@ -45,7 +45,10 @@ namespace SharedClasses.ViewModel
         public string PrintCopy { get; private set; } = string.Empty;
         public Printers psd { get; private set; } = new Printers { Amplification = 1 };
 
-        public Task<SKBitmap> CreateLabelPreview(FoodItemsDisplay fid) => Task.Run(() => Create(fid));
+        public Task<SKBitmap> CreateLabelPreview(FoodItemsDisplay fid)
+        {
+            return Task.Run(() => Create(fid));
+        }
 
         private SKBitmap Create(FoodItemsDisplay fid)
         {
@@ -154,7 +157,25 @@ namespace SharedClasses.ViewModel
 
         private static string ZplField(LabelElement element, string text, int size)
         {
-            char orientation = "NRIB"[(((int)element.Rotation % 360 + 360) % 360) / 90];
+            // ZPL orientation by quarter turns: N normal, R 90, I 180, B 270 degrees.
+            int quarterTurns = (((int)element.Rotation % 360 + 360) % 360) / 90;
+            char orientation;
+            if (quarterTurns == 1)
+            {
+                orientation = 'R';
+            }
+            else if (quarterTurns == 2)
+            {
+                orientation = 'I';
+            }
+            else if (quarterTurns == 3)
+            {
+                orientation = 'B';
+            }
+            else
+            {
+                orientation = 'N';
+            }
             var field = new StringBuilder().Append("^FO").Append(element.PosX).Append(',').Append(element.PosY);
             if (!string.IsNullOrWhiteSpace(element.BarcodeFormat))
             {

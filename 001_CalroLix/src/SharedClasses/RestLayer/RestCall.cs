@@ -11,6 +11,7 @@ namespace SharedClasses.RestLayer
     using System.Net.Http.Headers;
     using System.Net.NetworkInformation;
     using System.Text;
+    using System.Threading;
     using System.Threading.Tasks;
     using SharedClasses.Utilities;
     using SharedClasses.Model;
@@ -38,7 +39,7 @@ namespace SharedClasses.RestLayer
             _httpClient = httpClient;
             // The client itself never times out: a client's Timeout cannot change after its first
             // request, so each call sets its own limit instead (40 s for data, 80 s for files).
-            _httpClient.Timeout = System.Threading.Timeout.InfiniteTimeSpan;
+            _httpClient.Timeout = Timeout.InfiniteTimeSpan;
             executionPolicy = AddExecutionPolicy();
             request.Headers.Add("Accept", "application/json");
         }
@@ -67,7 +68,7 @@ namespace SharedClasses.RestLayer
 
                 // GetAsync uses the client's default headers, so the Accept header on the shared
                 // request is not sent.
-                var response = await executionPolicy.ExecuteAsync(async () => await _httpClient.GetAsync(url, new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(40)).Token).ConfigureAwait(false));
+                var response = await executionPolicy.ExecuteAsync(async () => await _httpClient.GetAsync(url, new CancellationTokenSource(TimeSpan.FromSeconds(40)).Token).ConfigureAwait(false));
 
                 // The 401 branch does not check for null, so a null response would throw and the
                 // catch would return default.
@@ -120,7 +121,7 @@ namespace SharedClasses.RestLayer
         {
             try
             {
-                var response = await executionPolicy.ExecuteAsync(async () => await _httpClient.GetAsync(url, new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(80)).Token).ConfigureAwait(false));
+                var response = await executionPolicy.ExecuteAsync(async () => await _httpClient.GetAsync(url, new CancellationTokenSource(TimeSpan.FromSeconds(80)).Token).ConfigureAwait(false));
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {

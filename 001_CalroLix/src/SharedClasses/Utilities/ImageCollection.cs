@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -31,7 +32,7 @@ namespace SharedClasses.Utilities
 
         public async Task IconFolderCheck()
         {
-            foreach (var icon in (IconDataSource.GetAllIcons() ?? new System.Collections.Generic.List<IconListItem>()).Where(i => !string.IsNullOrWhiteSpace(i.IconPath)))
+            foreach (var icon in (IconDataSource.GetAllIcons() ?? new List<IconListItem>()).Where(i => !string.IsNullOrWhiteSpace(i.IconPath)))
             {
                 await FetchMissing(FolderPathIcon, icon.IconName, icon.IconPath).ConfigureAwait(false);
             }

@@ -1,3 +1,4 @@
+using Microsoft.AppCenter.Crashes;
 using CalroLix.DataSources;
 using CalroLix.Interfaces;
 using CalroLix.Pages;
