@@ -15,8 +15,7 @@ namespace CalroLix.Tests
             using var cloud = new CloudJobTests.Cloud();
             using var phone = new PhoneProcess(cloud.Server);
             phone.LogInWithPrinter();
-            using (var db = phone.Database())
-                db.Insert(new LabelHistory { PrimaryDescription = "Last soup", LocationCode = "KITCHEN1", ExpDate = DateTime.Now.AddDays(1), PrintDateTimestamp = DateTimeOffset.Now.ToUnixTimeSeconds() });
+            phone.AddLabelHistory("Last soup");
             phone.Tap("cogblue");
             phone.Tap("General Maintenance");
 
@@ -91,9 +90,7 @@ namespace CalroLix.Tests
             using (var db = phone.Database())
                 Assert.Equal("45", db.Table<UserInfo>().Single(u => u.Key == "Prompt Preservation").Value);
             phone.Tap("home");
-            phone.Tap("Labels");
-            phone.Tap("CHICKEN SOUP");
-            phone.WaitFor("Initials");
+            phone.OpenLabel("CHICKEN SOUP");
             phone.Do("type 9 PC");
             Assert.Contains("PC", PromptTexts(phone));
 
@@ -140,20 +137,17 @@ namespace CalroLix.Tests
             var cloud = new CloudJobTests.Cloud();
             using var phone = new PhoneProcess(cloud.Server);
             phone.LogInWithPrinter();
-            using (var db = phone.Database())
-                db.Insert(new LabelHistory { PrimaryDescription = "Noon soup", LocationCode = "KITCHEN1", ExpDate = DateTime.Now.AddDays(1), PrintDateTimestamp = DateTimeOffset.Now.ToUnixTimeSeconds() });
+            phone.AddLabelHistory("Noon soup");
             phone.Do("sleep");
             phone.Do("resume");
             Assert.Contains("== MainPage", phone.WaitFor("== MainPage"));
-            for (int i = 0; i < 50 && !cloud.Server.Rows("labelHistory").Any(); i++) System.Threading.Thread.Sleep(200);
-            Assert.Contains(cloud.Server.Rows("labelHistory"), r => (string)r["PrimaryDescription"] == "Noon soup");
+            Assert.Contains(cloud.UploadedHistory("Noon soup"), r => (string)r["PrimaryDescription"] == "Noon soup");
 
             // The service restarts and forgets its sessions.
             var url = cloud.Server.Url;
             cloud.Dispose();
             using var restarted = new CloudJobTests.Cloud(url, cloud.Server.StoreFolder);
-            using (var db = phone.Database())
-                db.Insert(new LabelHistory { PrimaryDescription = "Late soup", LocationCode = "KITCHEN1", ExpDate = DateTime.Now.AddDays(1), PrintDateTimestamp = DateTimeOffset.Now.ToUnixTimeSeconds() });
+            phone.AddLabelHistory("Late soup");
             phone.Do("sleep");
             phone.Do("resume");
             Assert.Contains("alert: Notice", phone.WaitFor("alert: Notice"));
@@ -181,11 +175,9 @@ namespace CalroLix.Tests
             phone.Tap("chevron_back_wht");
             Assert.Contains("== MainPage", phone.WaitFor("== MainPage"));
             // Refresh syncs again, which uploads the label history first.
-            using (var db = phone.Database())
-                db.Insert(new LabelHistory { PrimaryDescription = "Refresh soup", LocationCode = "KITCHEN1", ExpDate = DateTime.Now.AddDays(1), PrintDateTimestamp = DateTimeOffset.Now.ToUnixTimeSeconds() });
+            phone.AddLabelHistory("Refresh soup");
             phone.Tap("refreshblue");
-            for (int i = 0; i < 50 && !cloud.Server.Rows("labelHistory").Any(); i++) System.Threading.Thread.Sleep(200);
-            Assert.Contains(cloud.Server.Rows("labelHistory"), r => (string)r["PrimaryDescription"] == "Refresh soup");
+            Assert.Contains(cloud.UploadedHistory("Refresh soup"), r => (string)r["PrimaryDescription"] == "Refresh soup");
             Assert.Contains("== MainPage", phone.WaitFor("== MainPage"));
         }
     }

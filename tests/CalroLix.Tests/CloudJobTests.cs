@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using SharedClasses;
 using SharedClasses.Model;
 using Xunit;
@@ -95,6 +97,13 @@ namespace CalroLix.Tests
                 Server = CloudService.CloudServer.Start(url, store ?? TestPhone.Folder());
 
             public CloudService.CloudServer Server { get; }
+
+            /// <summary>The uploaded label history, once it holds the row with this description or after 10 seconds.</summary>
+            public List<JsonObject> UploadedHistory(string description)
+            {
+                for (int i = 0; i < 50 && !Server.Rows("labelHistory").Any(r => (string)r["PrimaryDescription"] == description); i++) System.Threading.Thread.Sleep(200);
+                return Server.Rows("labelHistory");
+            }
 
             public void Dispose() => Server.StopAsync().GetAwaiter().GetResult();
         }

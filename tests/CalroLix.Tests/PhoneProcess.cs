@@ -120,6 +120,21 @@ namespace CalroLix.Tests
             return capture;
         }
 
+        /// <summary>From the main page: Labels, then the item's print preview, once its prompts show.</summary>
+        public string OpenLabel(string item)
+        {
+            Tap("Labels");
+            Tap(item);
+            return WaitFor("Initials");
+        }
+
+        /// <summary>Puts a label history row for KITCHEN1, expiring tomorrow, in the app's database.</summary>
+        public void AddLabelHistory(string description)
+        {
+            using var db = Database();
+            db.Insert(new SharedClasses.Model.LabelHistory { PrimaryDescription = description, LocationCode = "KITCHEN1", ExpDate = DateTime.Now.AddDays(1), PrintDateTimestamp = DateTimeOffset.Now.ToUnixTimeSeconds() });
+        }
+
         /// <summary>The app's database, read as the app left it.</summary>
         public SQLiteConnection Database() => new SQLiteConnection(Path.Combine(Settings.DataFolder, "PNPFlex.db3"));
 

@@ -35,9 +35,7 @@ namespace CalroLix.Tests
         /// <summary>Labels, Chicken Soup, initials P_C, the count, print; returns what the printer received.</summary>
         private static string PrintChickenSoup(PhoneProcess phone, string count)
         {
-            phone.Tap("Labels");
-            phone.Tap("CHICKEN SOUP");
-            phone.WaitFor("Initials");
+            phone.OpenLabel("CHICKEN SOUP");
             phone.Do("type 9 P_C");
             phone.Type("0", count);
             // The first tap on a Zebra printer starts its silent reset; the second prints.
@@ -54,9 +52,7 @@ namespace CalroLix.Tests
             using var cloud = new CloudJobTests.Cloud();
             using var phone = new PhoneProcess(cloud.Server);
             phone.LogInWithPrinter();
-            phone.Tap("Labels");
-            phone.Tap("CHICKEN SOUP");
-            phone.WaitFor("Initials");
+            phone.OpenLabel("CHICKEN SOUP");
 
             phone.Do("tap 6");
             phone.Do("tap 6");

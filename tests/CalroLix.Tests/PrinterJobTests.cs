@@ -43,9 +43,7 @@ namespace CalroLix.Tests
             cafe.LogIn("CAFE2", "barista", "latte9");
 
             cafe.Tap("Demo");
-            cafe.Tap("Labels");
-            cafe.Tap("LEMONADE");
-            cafe.WaitFor("Initials");
+            cafe.OpenLabel("LEMONADE");
             cafe.Do("type 9 PC");
             cafe.Do("tap 6");
 
@@ -84,9 +82,7 @@ namespace CalroLix.Tests
             Assert.Equal("^XA^HH^XZ\r\n~JR\r\n", phone.WaitForCapture("~JR", BrotherMac));
             // Labels go to the printer saved last.
             phone.Tap("home");
-            phone.Tap("Labels");
-            phone.Tap("CHICKEN SOUP");
-            phone.WaitFor("Initials");
+            phone.OpenLabel("CHICKEN SOUP");
             phone.Do("type 9 PC");
             phone.Do("tap 6");
             Assert.Contains("^FDCHICKEN SOUP^FS", phone.WaitForCapture("CHICKEN SOUP", BrotherMac));

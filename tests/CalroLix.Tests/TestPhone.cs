@@ -12,6 +12,7 @@ namespace CalroLix.Tests
     /// <summary>Starts the app on the phone stand-in with a fresh data folder.</summary>
     public static class TestPhone
     {
+        /// <summary>The phone stand-in's default printer, a paired ZQ310.</summary>
         public const string PrinterMac = "00:11:22:33:44:55";
 
         private static readonly List<string> folders = new List<string>();
@@ -27,12 +28,9 @@ namespace CalroLix.Tests
         public static PhoneSettings Settings(List<PrinterSettings> printers = null)
         {
             var folder = Folder();
-            return new PhoneSettings
-            {
-                DataFolder = folder,
-                CaptureFolder = Path.Combine(folder, "printers"),
-                Printers = printers ?? new List<PrinterSettings> { new PrinterSettings { Name = "ZQ310", Mac = PrinterMac } },
-            };
+            var settings = new PhoneSettings { DataFolder = folder, CaptureFolder = Path.Combine(folder, "printers") };
+            if (printers != null) settings.Printers = printers;
+            return settings;
         }
 
         public static PhoneScreen Start(PhoneSettings settings = null) => PhoneScreen.Start(settings ?? Settings());
@@ -48,7 +46,8 @@ namespace CalroLix.Tests
                 }
                 catch (IOException)
                 {
-                    // A file still held open by the app in this process stays until the run ends.
+                    // A phone still shutting down can write into the folder while it goes; it is
+                    // then left behind rather than failing the test.
                 }
             }
             folders.Clear();
