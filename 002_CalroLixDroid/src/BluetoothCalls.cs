@@ -246,15 +246,19 @@ namespace CalroLix.Droid
             }
             finally
             {
-                // In a batch, the close is delayed 7 s in the background so the next label can
-                // reuse the socket. A single print waits 1.8 s so the printer receives the data
-                // before closing.
+                // In a batch, the close is delayed 7 s in the background so the printer receives
+                // the data; it is skipped when a later print has opened its own socket by then. A
+                // single print waits 1.8 s so the printer receives the data before closing.
                 if (isBatch)
                 {
+                    var socket = mmSocket;
                     _ = Task.Run(async () =>
                     {
                         await Task.Delay(7000);
-                        CloseBT();
+                        if (mmSocket == socket)
+                        {
+                            CloseBT();
+                        }
                     });
                 }
                 else
@@ -287,12 +291,12 @@ namespace CalroLix.Droid
                     _ = sb.Append(item);
                 }
 
-                // OpenBt is not awaited, so the write below may run before the socket has
-                // connected.
+                // The connect finishes before the write below; it runs off the caller's context, so
+                // a call from the UI thread cannot wait on itself.
                 if (mmSocket == null || !mmSocket.IsConnected)
                 {
                     FindBt();
-                    _ = OpenBt(true);
+                    _ = Task.Run(() => OpenBt(true)).GetAwaiter().GetResult();
                 }
 
                 var recieptBytes = Encoding.UTF8.GetBytes(sb.ToString());
@@ -306,13 +310,18 @@ namespace CalroLix.Droid
             catch (Exception ex)
             {
                 // Retries once, and only when OpenBt marked a socket error; the flag is cleared
-                // first so the retry cannot loop on the same condition.
+                // first so the retry cannot loop on the same condition. Any other error is shown.
                 if (_isSocketError)
                 {
                     TrackEvent.TrackThisError(ex);
                     ShowAlert("print batch socket error: " + ex.Message);
                     _isSocketError = false;
                     PrintBatch(labelData, ps, isClose, labelcount);
+                }
+                else
+                {
+                    TrackEvent.TrackThisError(ex);
+                    ShowAlert("print batch error: " + ex.Message);
                 }
             }
             finally
