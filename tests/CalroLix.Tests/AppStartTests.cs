@@ -9,6 +9,7 @@ using AndroidStandIn;
 using CalroLix.Interfaces;
 using CalroLix.Pages;
 using SharedClasses.Model;
+using SharedClasses.Utilities;
 using Xamarin.Forms;
 using Xunit;
 
@@ -54,6 +55,19 @@ namespace CalroLix.Tests
 
             var capture = Path.Combine(Phone.Settings.CaptureFolder, TestPhone.PrinterMac.Replace(':', '-') + ".prn");
             Assert.Equal(zpl, File.ReadAllText(capture, Encoding.UTF8));
+        }
+
+        [Fact]
+        public void AnAppStoppedForMoreThanFourHoursCountsAsExpiredWhenItStartsAgain()
+        {
+            TestPhone.Start();
+            TimerManager.Instance.StopTimerActivities();
+            Xamarin.Essentials.Preferences.Set("StoppedTimerTime", DateTime.Now.AddHours(-28));
+
+            TimerManager.Instance.StartTimerActivities();
+
+            Assert.True(TimerManager.Instance.HasTimeExpired);
+            TimerManager.Instance.StopTimerActivities();
         }
     }
 }

@@ -2,8 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Text.Json.Nodes;
 using SharedClasses;
+using SharedClasses.DataSources;
+using SharedClasses.RestLayer;
 using SharedClasses.Model;
 using Xunit;
 
@@ -88,6 +94,46 @@ namespace CalroLix.Tests
             phone.Do("answer LOGOUT");
 
             Assert.Contains("== LoginPage", phone.WaitFor("== LoginPage"));
+        }
+
+        [Fact]
+        public async Task ALoginRefusedOnceIsSentAgainAndLogsIn()
+        {
+            using var cloud = new Cloud();
+            Environment.SetEnvironmentVariable("CALROLIX_API_URL", cloud.Server.Url + "/api/");
+            try
+            {
+                var refusedOnce = new RefusedOnce();
+                var user = await new LoginRestService(new HttpClient(refusedOnce)).ExecuteLogin(new AuthUser { Username = "chef", Password = "soup123", LocationCode = "KITCHEN1" });
+
+                Assert.NotNull(user);
+                Assert.Equal(2, refusedOnce.Sent);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CALROLIX_API_URL", null);
+            }
+        }
+
+        /// <summary>Answers the first request with 511, as for an expired token; hands the others to the cloud.</summary>
+        private sealed class RefusedOnce : DelegatingHandler
+        {
+            public RefusedOnce() : base(new HttpClientHandler()) { }
+
+            public int Sent { get; private set; }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+                ++Sent == 1 ? Task.FromResult(new HttpResponseMessage(HttpStatusCode.NetworkAuthenticationRequired)) : base.SendAsync(request, cancellationToken);
+        }
+
+        [Fact]
+        public async Task AFailedSaveCountsNoRows()
+        {
+            TestPhone.Start();
+            Assert.Equal(1, await DBManager.Instance.SaveAsync(new DatabaseVersion { Key = 5, Version = 1 }));
+
+            // The same key again breaks the table's key: nothing is saved.
+            Assert.Equal(0, await DBManager.Instance.SaveAllAsync(new List<DatabaseVersion> { new DatabaseVersion { Key = 5, Version = 2 } }));
         }
 
         /// <summary>The cloud stand-in on a free 127.0.0.1 port with a fresh store, stopped at the end of a test.</summary>

@@ -123,7 +123,7 @@ namespace CalroLix.Tests
         }
 
         [Fact]
-        public async Task ExpiryFollowsHoursEndOfDayAndShifts()
+        public async Task ExpiryFollowsHoursEndOfDayAndShiftsOnAnyStoredLabelType()
         {
             var settings = TestPhone.Settings();
             using (var cloud = new CloudJobTests.Cloud())
@@ -151,6 +151,10 @@ namespace CalroLix.Tests
             await DBManager.Instance.ExecuteAsync("update ShiftScheduleItem set StartTime = ? || (6 + \"Order\")", "23:59:5");
             if (DateTime.Now.TimeOfDay < new TimeSpan(23, 59, 57))
                 Assert.Equal(DateTime.Today.Add(new TimeSpan(23, 59, 57)), await Expiry(2000));
+
+            // A printer's label type no longer stored gives the first stored one.
+            await DBManager.Instance.ExecuteAsync("update PrinterSetup set LabelTypeId = 99");
+            Assert.InRange(await Expiry(1001), now, now.AddHours(9));
         }
 
         private static async Task<DateTime> Expiry(int foodItemId)

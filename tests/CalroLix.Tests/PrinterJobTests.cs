@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using CalroLix.DataSources;
 using AndroidStandIn;
 using SharedClasses.Model;
+using SharedClasses.Services;
 using Xunit;
 
 namespace CalroLix.Tests
@@ -136,6 +139,20 @@ namespace CalroLix.Tests
             Assert.Contains("== ResetPrinterPage", phone.WaitFor("== ResetPrinterPage"));
             using var db = phone.Database();
             Assert.Equal("3", db.ExecuteScalar<string>("select ConfigVersion from PrinterConfigSetup where MacAddress = ?", BrotherMac));
+        }
+
+        [Fact]
+        public async Task StoredPrintersAreReplacedAndABrotherFirmwareVersionIsRead()
+        {
+            TestPhone.Start();
+            var printer = new PrinterSetup { PrinterSetupId = 7, FriendlyName = "ZQ310", MacAddress = TestPhone.PrinterMac };
+            PrinterSetupDataSource.InsertPrinter(new List<PrinterSetup> { printer });
+            printer.FriendlyName = "Front counter";
+            PrinterSetupDataSource.InsertPrinter(new List<PrinterSetup> { printer });
+
+            Assert.Equal("Front counter", (await PrinterSetupDataSource.GetPrinterSetupAsync()).Single().FriendlyName);
+            var version = await PrinterConfigurationServices.Instance.GetPrinterFirmwareVersion("1 = TD_PROGRAM_VERSION = V2.3.2");
+            Assert.Equal("2.3.2", version.FirmwareVersion);
         }
     }
 }

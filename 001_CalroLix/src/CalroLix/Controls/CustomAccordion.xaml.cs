@@ -138,12 +138,12 @@ namespace CalroLix.Controls
 
             if (!sender.IsOpen)
             {
-                VisualStateManager.GoToState(sender, "Open");
+                VisualStateManager.GoToState(sender, "Closed");
                 sender.Close();
             }
             else
             {
-                VisualStateManager.GoToState(sender, "Closed");
+                VisualStateManager.GoToState(sender, "Open");
                 sender.Open();
             }
         }

@@ -56,7 +56,8 @@ namespace CalroLix.DataSources
                 {
                     labelType = connection.Table<LabelType>().FirstOrDefault();
                 }
-
+                // An id with no row, e.g. a deleted label type, also falls back to the first row.
+                labelType = labelType ?? connection.Table<LabelType>().FirstOrDefault();
 
                 // SizeDescription must hold at least three numbers, read in order as width, height
                 // and rotation, or the indexing below throws.

@@ -24,7 +24,7 @@ namespace CalroLix.DataSources
 		public  static  int AddLocation(AccountLocation location, string dbPath)
 		{
             var returnId = 0;
-            var conn = new SQLiteConnection(dbPath, true);
+            using var conn = new SQLiteConnection(dbPath, true);
             returnId = conn.Insert(location);
 
 			conn.Close();

@@ -140,7 +140,7 @@ namespace CalroLix.DataSources
                     return "";
                 }
 
-                rowsAffected = db.InsertAll(psds, true);
+                rowsAffected = db.InsertAll(psds, "OR REPLACE", true);
                 retVal = "Printers Added: " + rowsAffected;
             }
 

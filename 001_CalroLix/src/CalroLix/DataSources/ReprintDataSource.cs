@@ -25,7 +25,7 @@ namespace CalroLix.DataSources
             SQLiteConnection db = new SQLiteConnection(DBConnections.DbPath);
             try
             {
-                return db.Table<LabelHistory>().Where(items => items.FoodItemId == foodItemId && items.Reprint.Equals("TRUE", StringComparison.OrdinalIgnoreCase) && items.ExpDate > DateTime.Now).ToList();
+                return db.Table<LabelHistory>().Where(items => items.FoodItemId == foodItemId && items.Reprint.ToUpper() == "TRUE" && items.ExpDate > DateTime.Now).ToList();
             }
             catch (Exception)
             {

@@ -60,6 +60,8 @@ namespace CalroLix.DataSources
                     {
                         TrackEvent.dictEvent.Add("Upload Failed", "Row Count: " + rows2Upload.Count.ToString() + " - " + anyResult.HttpStatusCode.ToString() + " - Message: " + anyResult.Message);
                         TrackEvent.TrackThisEvent(TrackEvent.dictEvent);
+                        // Cleared once sent, so the report at the end does not send it again.
+                        TrackEvent.dictEvent.Clear();
 
                         restResultMsg = anyResult.StatusCode;
                     }

@@ -39,6 +39,10 @@ namespace CalroLix.LiteViews
             if (BindingContext == null)
             {
                 BindingContext = vm;
+                // The pickers' own null contexts are cleared so they inherit the view model.
+                templateName.ClearValue(BindingContextProperty);
+                printerName.ClearValue(BindingContextProperty);
+                Description.ClearValue(BindingContextProperty);
                 templateName.SetBinding(Picker.SelectedItemProperty, "SelectedLabelTemplate");
                 printerName.SetBinding(Picker.SelectedItemProperty, "SelectedPrinterSetup");
                 Description.SetBinding(Picker.SelectedIndexProperty, "SelectedDescription");

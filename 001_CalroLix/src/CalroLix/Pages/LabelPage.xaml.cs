@@ -95,6 +95,7 @@ namespace CalroLix.Pages
             Device.InvokeOnMainThreadAsync(() =>
             {
                 RememberView("ListView");
+                MainGrid.Children.Remove(listDataView);
                 MainGrid.Children.Add(listDataView, 0, 2);
             });
         }
@@ -115,6 +116,7 @@ namespace CalroLix.Pages
             Device.InvokeOnMainThreadAsync(() =>
             {
                 RememberView("CollectionView");
+                MainGrid.Children.Remove(titleDataView);
                 MainGrid.Children.Add(titleDataView, 0, 2);
             });
         }

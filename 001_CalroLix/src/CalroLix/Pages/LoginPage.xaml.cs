@@ -44,6 +44,9 @@ namespace CalroLix.Pages
                 ViewModel.messaging.SendMessage += ViewModel.ReceivedMessage;
 
             }
+            // OnDisappearing unhooks the error handler; it is hooked again here, once.
+            ViewModel.ErrorsChanged -= ViewModel_ErrorsChanged;
+            ViewModel.ErrorsChanged += ViewModel_ErrorsChanged;
 
 
             var showAlert = DependencyService.Get<IShowAlertService>();

@@ -60,6 +60,9 @@ namespace CalroLix.Pages
                 {
                     BindingContext = vm;
                     landscapeView.BindingContext = vm;
+                    // The pickers' own null contexts are cleared so they inherit the view model.
+                    Template.ClearValue(BindingContextProperty);
+                    Printer.ClearValue(BindingContextProperty);
                     Template.SetBinding(Picker.SelectedItemProperty, "SelectedLabelTemplate", BindingMode.Default);
                     Printer.SetBinding(Picker.SelectedItemProperty, "SelectedPrinterSetup", BindingMode.Default);
                     landscapeView.ResetBindings();

@@ -52,6 +52,9 @@ namespace CalroLix.Pages
         }
         public void ResetBindings()
         {
+            // The pickers' own null contexts are cleared so they inherit the page's again.
+            Template.ClearValue(BindingContextProperty);
+            Printer.ClearValue(BindingContextProperty);
             Template.SetBinding(Picker.SelectedItemProperty, new Binding("SelectedLabelTemplate", mode: BindingMode.Default));
             Printer.SetBinding(Picker.SelectedItemProperty, new Binding("SelectedPrinterSetup", mode: BindingMode.Default));
         }
@@ -88,8 +91,8 @@ namespace CalroLix.Pages
         {
             if (DeviceInfo.Platform == DevicePlatform.Android)
             {
-                // Restores to min-4, one less than the constructor's min-3.
-                mainStkLayout.HeightRequest = (min - 4);
+                // Restores the constructor's min-3.
+                mainStkLayout.HeightRequest = (min - 3);
             }
         }
     }

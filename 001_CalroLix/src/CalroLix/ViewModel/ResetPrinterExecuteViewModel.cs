@@ -201,10 +201,8 @@ namespace CalroLix.ViewModel
             SendBrotherText = "File downloading..";
             IsShowIndicator = true;
             IsEnableCommand = false;
-            // Wait() blocks the calling thread until the file check finishes, so the indicator and
-            // command flags are not restored before then. If FileCheck throws, the exception
-            // escapes and the indicator stays on.
-            cfl.Value.FileCheck(currentPrinterSetup.FilePath, fileName).Wait();
+            // The indicator and command flags are restored once the file check finishes.
+            await cfl.Value.FileCheck(currentPrinterSetup.FilePath, fileName);
 
             // Commands are re-enabled only after the file is present, so a reset cannot start
             // against a missing local file.
@@ -273,9 +271,9 @@ namespace CalroLix.ViewModel
         {
             try
             {
-                // Only PrinterId 4 sends firmware. Any other Brother id skips straight to the
-                // delay and closes the page without sending anything.
-                if(currentPrinterSetup.PrinterId == 4)  // TD - 2120
+                // PrinterIds 4 and 5 send the firmware file chosen in Init. Any other Brother id
+                // skips straight to the delay and closes the page without sending anything.
+                if(currentPrinterSetup.PrinterId == 4 || currentPrinterSetup.PrinterId == 5)  // TD - 2120
                 {
                     // A 2000 ms pause runs before the firmware transfer starts.
                     await Task.Delay(2000).ConfigureAwait(true);
@@ -295,8 +293,7 @@ namespace CalroLix.ViewModel
 
                 }
 
-                // A 1800 ms pause runs before the page closes, for both the id 4 and the non-4
-                // paths.
+                // A 1800 ms pause runs before the page closes, whether or not firmware was sent.
                 await Task.Delay(1800).ConfigureAwait(true);
                 await BackAction();
             }
@@ -386,11 +383,13 @@ namespace CalroLix.ViewModel
         {
             try
             {
-                // Unlike SendZebra, this callback saves the config result even when
-                // IsSilentExecute is set.
+                // As in SendZebra, the callback saves the config result only when not silent.
                 await DependencyService.Get<IBluetoothCall>().SendFilesToDevice(cfl.Value.FolderPath + "/" + fileName, pValue, async obj =>
                 {
-                    await PrinterConfigurationServices.Instance.UpdatePrinterSetupConfig(obj, currentPrinterSetup);
+                    if (!IsSilentExecute)
+                    {
+                        await PrinterConfigurationServices.Instance.UpdatePrinterSetupConfig(obj, currentPrinterSetup);
+                    }
                 }, true);
             }
             catch (Exception ex)

@@ -214,7 +214,8 @@ namespace CalroLix.ViewModel
             }
             catch (IOException e)
             {
-                await Application.Current.MainPage.DisplayAlert("Alert", string.Format(CultureInfo.CurrentCulture, "Unable to Print - " + e.Message), "OK").ConfigureAwait(false);
+                // The print may finish off the UI thread, so the alert is shown on it.
+                await Device.InvokeOnMainThreadAsync(async () => await Application.Current.MainPage.DisplayAlert("Alert", string.Format(CultureInfo.CurrentCulture, "Unable to Print - " + e.Message), "OK").ConfigureAwait(false));
             }
         }
     }

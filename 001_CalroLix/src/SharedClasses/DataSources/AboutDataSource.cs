@@ -64,7 +64,7 @@ namespace SharedClasses.DataSources
         {
             // Counts rows still waiting for upload; an exception from the query comes back as -999
             // rather than a count.
-            return await dBManager.ExecuteScalarAsync("select count(UploadDate) from LabelHistory where UploadDate = 0 or uploaddate is  null");
+            return await dBManager.ExecuteScalarAsync("select count(*) from LabelHistory where UploadDate = 0 or uploaddate is  null");
         }
     }
 }

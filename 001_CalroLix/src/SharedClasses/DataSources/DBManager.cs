@@ -235,11 +235,11 @@ namespace SharedClasses.DataSources
         public async Task<int> SaveAllAsync<T>(List<T> data)
         {
             await _semaphoreSlimSbAll.WaitAsync();
+            int resultCount = 0;
             SQLiteAsyncConnection connection = new SQLiteAsyncConnection(databasePath: DBConnections.DbPath);
             try
             {
-                // resultCount is shared by all methods, and this method never resets it, so after
-                // a failed insert it returns whatever count an earlier call left behind.
+                // A failed insert returns 0.
                 resultCount = await connection.InsertAllAsync(data);
             }
             catch (SQLiteException)
@@ -275,9 +275,9 @@ namespace SharedClasses.DataSources
         public async Task<int> UpdateAsync<T>(T data)
         {
             await _semaphoreSlimUpd.WaitAsync();
-            // Reset so a caught failure reports zero rows changed instead of an earlier call's
-            // count.
-            resultCount = 0;
+            // Each call keeps its own count, so a caught failure reports zero rows changed and a
+            // concurrent call of another kind cannot overwrite it.
+            int resultCount = 0;
             SQLiteAsyncConnection connection = new SQLiteAsyncConnection(databasePath: DBConnections.DbPath);
             try
             {
@@ -296,7 +296,7 @@ namespace SharedClasses.DataSources
         public async Task<int> UpdateAllDataAsync<T>(List<T> data)
         {
             await _semaphoreSlimUpdAll.WaitAsync();
-            resultCount = 0;
+            int resultCount = 0;
             SQLiteAsyncConnection connection = new SQLiteAsyncConnection(databasePath: DBConnections.DbPath);
             try
             {
@@ -315,7 +315,7 @@ namespace SharedClasses.DataSources
         public async Task<int> SaveAsync<T>(T data)
         {
             await _semaphoreSlimSb.WaitAsync();
-            resultCount = 0;
+            int resultCount = 0;
             SQLiteAsyncConnection connection = new SQLiteAsyncConnection(databasePath: DBConnections.DbPath);
             try
             {

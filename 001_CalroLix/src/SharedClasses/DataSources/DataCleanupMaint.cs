@@ -58,15 +58,15 @@ namespace SharedClasses.DataSources
             }
             catch (Exception ex)
             {
-                // If the connection could not be opened, conn is null here and in finally, and the
-                // original error is replaced by a NullReferenceException.
-                conn.Rollback();
+                // If the connection could not be opened, conn is null here and in finally, and
+                // there is nothing to roll back or close.
+                conn?.Rollback();
                 // The message is added straight after the prefix text with no separator.
                 throw new Exception("Deleting Webservice Data" + ex.Message);
             }
             finally
             {
-                conn.Close();
+                conn?.Close();
             }
         }
 

@@ -28,10 +28,10 @@ namespace SharedClasses.DataSources
         /// Index v runs the step that moves the schema from version v to v+1, so the array must
         /// stay in version order with one entry per version below latestVersion.
         /// </summary>
-        private Action[] versions = new Action[]
+        private Func<Task>[] versions = new Func<Task>[]
         {
-            new Action(async ()=> await Instance.Migrate7To8()),
-            new Action(async ()=> await Instance.MigratePrinterType())
+            () => Instance.Migrate7To8(),
+            () => Instance.MigratePrinterType()
         };
 
         internal async void InitializeOrMigrate()
@@ -49,14 +49,13 @@ namespace SharedClasses.DataSources
                 }
 
                 oldDbVersion = databaseVersion == null ? 0 : databaseVersion.Version;
-                // Steps start on a background task; async void lambdas mean each step is started
-                // without being awaited, so the steps can overlap.
+                // Steps run in order on a background task, each awaited before the next starts.
                 if (oldDbVersion < latestVersion)
-                    _ = Task.Run(() =>
+                    _ = Task.Run(async () =>
                     {
                         for (int v = oldDbVersion; v < latestVersion; v++)
                         {
-                            versions[v].Invoke();
+                            await versions[v].Invoke();
                         }
                     });
             }
@@ -83,7 +82,7 @@ namespace SharedClasses.DataSources
                 }
 
                 // Any result other than -999, including zero when nothing had to change, counts as
-                // success and marks the latest version.
+                // success and marks version 1, the version this step moves to.
                 if (cnt != -999)
                 {
                     if (databaseVersion == null)
@@ -93,7 +92,7 @@ namespace SharedClasses.DataSources
                         return;
                     }
 
-                    databaseVersion.Version = latestVersion;
+                    databaseVersion.Version = 1;
                     _ = await DBManager.Instance.UpdateAsync(databaseVersion);
                 }
             }

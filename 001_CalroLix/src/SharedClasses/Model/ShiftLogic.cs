@@ -226,32 +226,31 @@ namespace SharedClasses.Model
             ThawValueMili = 0;
             ThawTextValue = "";
 
-            // A null part compares unequal to 0 and enters the branch, but its multiplied value is
-            // then null and .Value throws.
-            if (thawMinutes != 0)
+            // A null part counts as 0 and is skipped.
+            if ((thawMinutes ?? 0) != 0)
             {
                 var tm = 60000 * thawMinutes;
                 long thawMin = (long)tm.Value;
-                ThawValue = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0:0:00} Min", thawMinutes);
+                ThawValue = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} Min", thawMinutes);
                 ThawValueMili = thawMin;
                 ThawTextValue = "Min";
             }
-            if (thawHours != 0)
+            if ((thawHours ?? 0) != 0)
             {
                 var tm = 3600000 * thawHours;
                 long hrs = (long)tm.Value;
-                ThawValue = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0:0:00} Hrs", thawHours);
+                ThawValue = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} Hrs", thawHours);
                 ThawValueMili = hrs;
                 ThawTextValue = "Hrs";
             }
             // Days are checked last, so they win over hours and hours win over minutes; the parts
             // are never added together.
-            if (thawDays != 0)
+            if ((thawDays ?? 0) != 0)
             {
                 // Int arithmetic: 86,400,000 ms per day, which overflows after 24 days.
                 var tm = 1000 * 60 * 60 * 24 * thawDays;
                 long days = tm.Value;
-                ThawValue = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0:0:00} Days", thawDays);
+                ThawValue = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} Days", thawDays);
                 ThawValueMili = days;
                 ThawTextValue = "Days";
             }

@@ -83,6 +83,11 @@ namespace SharedClasses.PrintingLogic
                                 // The converted graphic must be sent before the format that
                                 // recalls it with ^XGR:DOW.GRF.
                                 zplGraphicsData = zplConverter.ConvertfromImg(finalBitmap);
+                                // The rotated copy is a bitmap of its own.
+                                if (finalBitmap != bitmap)
+                                {
+                                    finalBitmap.Dispose();
+                                }
 
                                 canvas.Dispose();
                                 black.Dispose();

@@ -158,17 +158,19 @@ namespace SharedClasses.RestLayer
             HttpRequestMessage request = null;
             try
             {
-                request = new HttpRequestMessage
+                // HttpClient sends a request message only once, so each attempt builds its own.
+                var response = await AddExecutionPolicy().ExecuteAsync(async () =>
                 {
-                    RequestUri = new Uri(ws.ValidateLocationCode + locationCode),
-                    Method = HttpMethod.Get
-                };
+                    request?.Dispose();
+                    request = new HttpRequestMessage
+                    {
+                        RequestUri = new Uri(ws.ValidateLocationCode + locationCode),
+                        Method = HttpMethod.Get
+                    };
 
-                request.Headers.Add("Accept", "application/json");
-                // The same HttpRequestMessage is sent again on each retry. HttpClient refuses to
-                // resend a request it has already sent, so a retry throws; this is the
-                // ObjectDisposed or inner-exception case the policy also catches.
-                var response = await AddExecutionPolicy().ExecuteAsync(async () => await _httpClient.SendAsync(request).ConfigureAwait(false));//add retry execution policy to the current request.
+                    request.Headers.Add("Accept", "application/json");
+                    return await _httpClient.SendAsync(request).ConfigureAwait(false);
+                });//add retry execution policy to the current request.
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
@@ -263,17 +265,20 @@ namespace SharedClasses.RestLayer
             HttpRequestMessage request = null;
             try
             {
-                request = new HttpRequestMessage
-                {
-
-                    RequestUri = new Uri(ws.TokenUrl),
-                    Method = HttpMethod.Post,
-                    Content = new StringContent(JsonConvert.SerializeObject(user), Encoding.UTF8, "application/json")
-                };
-
-                // Same policy as above; a retry resends the same request. Exceptions are not
+                // Same policy as above, with a new request for each attempt. Exceptions are not
                 // caught here and reach the caller after the retries.
-                var response = await AddExecutionPolicy().ExecuteAsync(async () => await _httpClient.SendAsync(request));
+                var response = await AddExecutionPolicy().ExecuteAsync(async () =>
+                {
+                    request?.Dispose();
+                    request = new HttpRequestMessage
+                    {
+
+                        RequestUri = new Uri(ws.TokenUrl),
+                        Method = HttpMethod.Post,
+                        Content = new StringContent(JsonConvert.SerializeObject(user), Encoding.UTF8, "application/json")
+                    };
+                    return await _httpClient.SendAsync(request);
+                });
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {

@@ -100,9 +100,9 @@ namespace SharedClasses.Services
             {
                 programVerInfo = strarr?.FirstOrDefault(v => v.Contains("_program_version", StringComparison.OrdinalIgnoreCase));//"1 = 30 PROGRAM_VERSION = V2.3.2"
                 // For "1 = 30 PROGRAM_VERSION = V2.3.2" the first part is the text after the first
-                // '=', "30 PROGRAM_VERSION = V2.3.2", and the second is the text after the first
-                // 'V'. If no line matches, programVerInfo is null and this throws.
-                return (programVerInfo.Remove(0, programVerInfo.IndexOf("=") + 1).Trim(), programVerInfo.Remove(0, programVerInfo.IndexOf("V") + 1).Trim());
+                // '=', "30 PROGRAM_VERSION = V2.3.2", and the second is the text after the last
+                // 'V', "2.3.2". If no line matches, programVerInfo is null and this throws.
+                return (programVerInfo.Remove(0, programVerInfo.IndexOf("=") + 1).Trim(), programVerInfo.Remove(0, programVerInfo.LastIndexOf("V") + 1).Trim());
             }
         }
 

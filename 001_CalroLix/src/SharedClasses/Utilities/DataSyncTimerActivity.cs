@@ -54,7 +54,7 @@ namespace SharedClasses.Utilities
         private async Task UploadInBackground()
         {
             //Checking to see if its active for more than 8 minutes and isValid offline
-            if ((DateTime.Now - _lastDataSyncTime).Minutes > _syncInterval &&
+            if ((DateTime.Now - _lastDataSyncTime).TotalMinutes > _syncInterval &&
                 Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 // Set before the check so a slow or failing upload is not retried on the next

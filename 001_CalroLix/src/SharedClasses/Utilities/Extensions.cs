@@ -183,7 +183,7 @@ namespace SharedClasses.Utilities
                 // used.
                 var resourceName = assm.GetManifestResourceNames().FirstOrDefault(f => f.Contains(fileName, StringComparison.InvariantCultureIgnoreCase));
 
-                var stream = assm.GetManifestResourceStream(resourceName);
+                using var stream = assm.GetManifestResourceStream(resourceName);
                 aBytes = new byte[stream.Length];
                 // A single read call can return fewer bytes than the buffer holds; the count is
                 // discarded.

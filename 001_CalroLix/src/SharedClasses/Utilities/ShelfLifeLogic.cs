@@ -149,7 +149,8 @@ namespace SharedClasses.Utilities
         /// </summary>
         internal virtual string getEndOfDay(int EOD, EquationDateFormat edf)
         {
-            ShelfLifeValueMili = 0;
+            // The field itself is cleared: the property's setter adds to the total.
+            shelfLifeValueMili = 0;
 
             if (EOD> 0)
             {

@@ -20,9 +20,13 @@ namespace SharedClasses.Utilities
             {
                 switch (item)
                 {
-                    // ^ and ~ are escaped so text in a field cannot be read as a printer command.
+                    // ^ and ~ are escaped so text in a field cannot be read as a printer command, and
+                    // _ so it cannot start a hex escape.
                     case "^":
                         sb.Append("_5E");
+                        break;
+                    case "_":
+                        sb.Append("_5F");
                         break;
                     case "{":
                         sb.Append("_7B");
@@ -426,7 +430,7 @@ namespace SharedClasses.Utilities
         }
 
         /// <summary>
-        /// Lighter variant: it escapes only ^ and ~ and leaves accented and other characters as
+        /// Lighter variant: it escapes only ^, ~ and _ and leaves accented and other characters as
         /// they are.
         /// </summary>
         public string strConvertHexCustom(string oldText)
@@ -441,6 +445,9 @@ namespace SharedClasses.Utilities
                         break;
                     case "~":
                         sb.Append("_7E");
+                        break;
+                    case "_":
+                        sb.Append("_5F");
                         break;
 
                     default:

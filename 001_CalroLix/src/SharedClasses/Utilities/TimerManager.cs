@@ -62,11 +62,10 @@ namespace SharedClasses.Utilities
             }
 
             IsTimerRunning = true;
-            // The stored stop time is overwritten here before CheckStoppedTimer reads it, so the
-            // span it computes is near zero.
-            Xamarin.Essentials.Preferences.Set("StoppedTimerTime", DateTime.Now);
 
+            // The stored stop time is read before it is overwritten with now.
             CheckStoppedTimer();
+            Xamarin.Essentials.Preferences.Set("StoppedTimerTime", DateTime.Now);
 
             // Captures the current source so a later Stop, which swaps in a fresh one, still ends
             // this timer's callback.
@@ -119,11 +118,10 @@ namespace SharedClasses.Utilities
         private void CheckStoppedTimer()
         {
             var stoppedTimerTime = Xamarin.Essentials.Preferences.Get("StoppedTimerTime", DateTime.Now);
-            // Hours is the hour component only, so 28 hours gives 4 and does not count as expired.
             var span = DateTime.Now.Subtract(stoppedTimerTime);
 
             //If Timer was stopped for more than 4 hours, Consider Time Expired
-            HasTimeExpired = span.Hours > 4;
+            HasTimeExpired = span.TotalHours > 4;
         }
     }
 }

@@ -81,9 +81,9 @@ namespace SharedClasses.ViewModel
                 selectedAvailablePair = value;
                 if (value != null)
                 {
-                    // Picking an available device stops the scan for that device; bluetooth is
-                    // still null here if RefreshList has never run.
-                    bluetooth.CancelScanning(value);
+                    // Picking an available device stops the scan for that device; with bluetooth
+                    // null, as before RefreshList runs or after its check failed, there is no scan.
+                    bluetooth?.CancelScanning(value);
                 }
 
                 OnPropertyChanged(nameof(SelectedAvailablePair));
@@ -187,7 +187,8 @@ namespace SharedClasses.ViewModel
                 }
 
                 // Get list of "paired" devices
-                var pairedDevices = await bluetooth.ViewPairedDevices().ConfigureAwait(false);
+                // Resumes on the calling UI thread, which shows the alert and updates the lists.
+                var pairedDevices = await bluetooth.ViewPairedDevices().ConfigureAwait(true);
                 // A null result becomes an empty list so Count and bindings never see null.
                 PairedList = pairedDevices ?? new ObservableCollection<PrinterSetup>();
 

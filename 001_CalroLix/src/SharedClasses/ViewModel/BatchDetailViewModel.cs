@@ -101,7 +101,8 @@ namespace SharedClasses.ViewModel
                     // refresh.
                     isRefreshData = AppSettings.PagesForDataRefresh.Any(l => l.Equals(typeof(BatchDetailPage)) || l.Equals(typeof(LiteBatchDetailView)));
                     await LoadBatchFoodItemDetails();
-                    LoadPrinterSetup();
+                    // The template choice reads the printer's template, so the printer comes first.
+                    await LoadPrinterSetup();
                     LoadLabelTemplate();
                     await DecidePromtLayout();
                 }
@@ -259,6 +260,9 @@ namespace SharedClasses.ViewModel
                 }
                 if (items == null || !items.Any())
                 {
+                    // No items: nothing of the previous batch stays to be shown or printed.
+                    items = new List<UIBatchFoodItemModel>();
+                    BatchFoodItemList = new ObservableCollection<UIBatchFoodItemModel>(items);
                     OnPropertyChanged(nameof(ZeroBatchFoodItemList));
                     return;
                 }
@@ -268,6 +272,11 @@ namespace SharedClasses.ViewModel
                 BatchFoodItemList = new ObservableCollection<UIBatchFoodItemModel>(items);
                 IsAltDescVisible = SecondaryDescriptionToggle();
             }
+            else
+            {
+                items = new List<UIBatchFoodItemModel>();
+                BatchFoodItemList = new ObservableCollection<UIBatchFoodItemModel>(items);
+            }
             if (BatchFoodItemList == null || !BatchFoodItemList.Any()) { OnPropertyChanged(nameof(ZeroBatchFoodItemList)); }
         }
 
@@ -275,9 +284,9 @@ namespace SharedClasses.ViewModel
         {
         }
 
-        private void LoadPrinterSetup()
+        private Task LoadPrinterSetup()
         {
-            Task.Run(async () =>
+            return Task.Run(async () =>
             {
                 if (PrinterSetups == null || isRefreshData)
                 {
@@ -406,20 +415,19 @@ namespace SharedClasses.ViewModel
 
                 if (Device.Idiom == TargetIdiom.Desktop)
                 {
-                    // Two prompts fit on each row, so the row count is Count / 2 rounded.
-                    // Math.Round rounds halves to even, so 3 prompts give 2 rows but 5 prompts
-                    // also give 2 rows. Each row with a required prompt adds 10 for its marker,
-                    // and a single required prompt adds just 10.
-                    requiredFeildHeight = requiredCount == 0 ? 0 : requiredCount == 1 ? 10 : Math.Round((double)PromptFieldContent.Count() / 2) * 10;
-                    PromtFieldHeight = PromptFieldContent == null ? 0 : PromptFieldContent.Count() == 1 ? 76 + requiredFeildHeight : Math.Round((double)PromptFieldContent.Count() / 2) * 70 + requiredFeildHeight;
+                    // Two prompts fit on each row, so the row count is Count / 2 rounded up: 3
+                    // prompts give 2 rows and 5 prompts give 3. Each row with a required prompt
+                    // adds 10 for its marker, and a single required prompt adds just 10.
+                    requiredFeildHeight = requiredCount == 0 ? 0 : requiredCount == 1 ? 10 : Math.Round((double)PromptFieldContent.Count() / 2, MidpointRounding.AwayFromZero) * 10;
+                    PromtFieldHeight = PromptFieldContent == null ? 0 : PromptFieldContent.Count() == 1 ? 76 + requiredFeildHeight : Math.Round((double)PromptFieldContent.Count() / 2, MidpointRounding.AwayFromZero) * 70 + requiredFeildHeight;
                 }
                 else if (Device.Idiom == TargetIdiom.Tablet)
                 {
-                    requiredFeildHeight = requiredCount == 0 ? 0 : requiredCount == 1 ? 10 : Math.Round(((double)PromptFieldContent.Count() / 2)) * 10;
+                    requiredFeildHeight = requiredCount == 0 ? 0 : requiredCount == 1 ? 10 : Math.Round((double)PromptFieldContent.Count() / 2, MidpointRounding.AwayFromZero) * 10;
                     // Tablet uses 60 per row instead of 70. For example, 3 prompts with 2 required
                     // give 2 * 10 = 20 extra, so the height is 2 * 60 + 20 = 140. A single prompt
                     // gives 66 plus its marker space.
-                    PromtFieldHeight = PromptFieldContent == null ? 0 : PromptFieldContent.Count() == 1 ? 66 + requiredFeildHeight : Math.Round((double)PromptFieldContent.Count() / 2) * 60 + requiredFeildHeight;
+                    PromtFieldHeight = PromptFieldContent == null ? 0 : PromptFieldContent.Count() == 1 ? 66 + requiredFeildHeight : Math.Round((double)PromptFieldContent.Count() / 2, MidpointRounding.AwayFromZero) * 60 + requiredFeildHeight;
                 }
 
                 ValidatePrinterUserIteraction();
@@ -788,9 +796,9 @@ namespace SharedClasses.ViewModel
             var abc = new Dictionary<string, string>();
             foreach (var item in pf)
             {
-                // Prompts with empty text are left out. Two prompts with the same text make Add
-                // throw. LogLabelHistory catches that, and the history row is not written.
-                if (!string.IsNullOrWhiteSpace(item.PromptText)) { abc.Add(item.PromptText, item.FieldEntryValue); }
+                // Prompts with empty text are left out. Of two prompts with the same text, the
+                // later one's value is kept.
+                if (!string.IsNullOrWhiteSpace(item.PromptText)) { abc[item.PromptText] = item.FieldEntryValue; }
             }
             return JsonConvert.SerializeObject(abc);
         }

@@ -162,8 +162,8 @@ namespace SharedClasses.ViewModel
         }
 
         /// <summary>
-        /// Same rebuild as LoadBatchData, but without the semaphore or the sort reset, and
-        /// ZeroBatchList is always raised afterwards.
+        /// Same rebuild as LoadBatchData, but without the semaphore or the sort reset, so the list
+        /// keeps the chosen order, and ZeroBatchList is always raised afterwards.
         /// </summary>
         private async Task ReloadData(object obj)
         {
@@ -181,6 +181,8 @@ namespace SharedClasses.ViewModel
                         BatchList.Add(bch);
                     }
                 }
+                // Keeps the order the sort picker shows.
+                SortBatchList();
             }
             catch (Exception)
             {

@@ -70,9 +70,10 @@ namespace SharedClasses.ViewModel
             {
                 selectedSort = value;
                 OnPropertyChanged(nameof(SelectedSort));
-                // Only change notifications are raised here. The list is not reordered until
-                // LoadData runs again.
                 OnPropertyChanged(nameof(CategoryList));
+                // The choice is kept and the list reloaded in the new order.
+                Xamarin.Essentials.Preferences.Set("SortToggle", value);
+                _ = LoadData();
             }
         }
 

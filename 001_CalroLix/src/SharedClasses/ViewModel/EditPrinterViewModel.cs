@@ -240,10 +240,10 @@ namespace SharedClasses.ViewModel
                     break;
                 case PrinterType.Brother:
                     // For Brother printer IDs 4 and 5, media types not listed in these inner
-                    // switches leave Min and Max at their previous values.
+                    // switches, or no media type found, leave Min and Max at their previous values.
                     if (selectedPrinterSetup.PrinterId == 4)
                     {
-                        switch ((Utilities.MediaType)GetSelectedMediaType.MediaTypeId)
+                        switch ((Utilities.MediaType?)GetSelectedMediaType?.MediaTypeId)
                         {
                             case Utilities.MediaType.DuraLabel:
                                 MinDarkness = 10;
@@ -261,7 +261,7 @@ namespace SharedClasses.ViewModel
                     }
                     else if (selectedPrinterSetup.PrinterId == 5)
                     {
-                        switch ((Utilities.MediaType)GetSelectedMediaType.MediaTypeId)
+                        switch ((Utilities.MediaType?)GetSelectedMediaType?.MediaTypeId)
                         {
                             case Utilities.MediaType.DuraLabel:
                             case Utilities.MediaType.ColdTempSupeRemovable:
@@ -337,9 +337,9 @@ namespace SharedClasses.ViewModel
                 {
                     try
                     {
-                        // This blocks until the configuration check has finished, so that it is
-                        // complete before the reboot command is sent.
-                        System.Threading.Tasks.Task.Run(async () => await CheckPrinterConfigStatus()).Wait();
+                        // The configuration check is awaited, so that it is complete before the
+                        // reboot command is sent.
+                        await CheckPrinterConfigStatus();
 
                         var _objBluetooth = DependencyService.Get<IBluetoothCall>();
                         var currentPrinter = SelectedPrinterSetup;
@@ -407,6 +407,8 @@ namespace SharedClasses.ViewModel
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                // The save command then stays on the page with the edits, rather than leaving it.
+                throw;
             }
         }
 

@@ -26,7 +26,10 @@ namespace SharedClasses.ViewModel
 
         public string DateTimeFormat { get; set; }
 
-        public static DateTime CurrentDateTime { get => DateTime.Now; set => CurrentDateTime = value; }
+        private static DateTime? currentDateTime;
+
+        /// <summary>The clock's time, or the time last set here.</summary>
+        public static DateTime CurrentDateTime { get => currentDateTime ?? DateTime.Now; set => currentDateTime = value; }
 
         public static string CurrentDateTimeStr => DateTime.Now.ToString(DefaultDateTimeFormat, CultureInfo.InvariantCulture);
 
@@ -159,14 +162,15 @@ namespace SharedClasses.ViewModel
         }
 
         /// <summary>
-        /// offset must be non-null, since .Value throws otherwise.
+        /// Now plus offset days in dateTimeFormat; offset must be non-null, since .Value throws
+        /// otherwise.
         /// </summary>
         public string GetNowDateTime(string dateTimeFormat, int? offset)
         {
             DateTime now = DateTime.Now;
             now = now.AddDays(offset.Value);
-            now = DateTime.ParseExact(now.ToString(CultureInfo.CurrentCulture), dateTimeFormat, CultureInfo.CurrentCulture);
-            return now.ToString(CultureInfo.CurrentCulture);
+            now = DateTime.ParseExact(now.ToString(dateTimeFormat, CultureInfo.CurrentCulture), dateTimeFormat, CultureInfo.CurrentCulture);
+            return now.ToString(dateTimeFormat, CultureInfo.CurrentCulture);
         }
 
         /// <summary>

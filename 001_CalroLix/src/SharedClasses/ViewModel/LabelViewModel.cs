@@ -184,7 +184,7 @@ namespace SharedClasses.ViewModel
             this.IsAltDescVisible = this.SecondaryDescriptionToggle();
 
             // The load runs off the calling thread and the returned task finishes before it does;
-            // any exception is swallowed, and then HideIndicatorPage is not reached.
+            // any exception is swallowed, and the indicator is still hidden.
             _ = Task.Run(async () =>
             {
 
@@ -221,6 +221,8 @@ namespace SharedClasses.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    this.indicatorService.HideIndicatorPage();
+                    IsPrintPreviewClick = false;
                 }
             });
         }
@@ -285,15 +287,18 @@ namespace SharedClasses.ViewModel
             // this method.
             lock (this.lockObj)
             {
+                // The cache holds every category, so another category can be picked from it; the
+                // list returned holds only the current category.
                 if ((this.foodItems == null || !this.foodItems.Any()) || isForceUpdate)
                 {
-                    this.foodItems = FoodItemDataSource.GetFoodItems(this.cid?.CategoryId ?? 0, this.SelectedDescription);
+                    this.foodItems = FoodItemDataSource.GetFoodItems(0, this.SelectedDescription);
                 }
+                var shown = this.foodItems.Where(fi => (this.cid?.CategoryId ?? 0) == 0 || fi.CategoryId == this.cid.CategoryId);
                 // Sort index 1 means descending ("Z to A"); any other value sorts ascending.
                 if (this.SelectedSort == 1) {
-                    return this.foodItems.OrderByDescending(fi => fi.Description).ToList();
+                    return shown.OrderByDescending(fi => fi.Description).ToList();
                 }
-                return this.foodItems.OrderBy(fi => fi.Description).ToList();
+                return shown.OrderBy(fi => fi.Description).ToList();
 
             }
         }

@@ -624,7 +624,7 @@ namespace SharedClasses.ViewModel
 				{
 					// Two prompts per row on wide screens: 5 prompts round to 3 rows, giving
 					// 3*100+10 = 310.
-					int divCount = (int)Math.Round(PromptFieldContent.Count / 2m);
+					int divCount = (int)Math.Round(PromptFieldContent.Count / 2m, MidpointRounding.AwayFromZero);
 					AdjustPromptHeight = (divCount * 100) + 10;
 					AdjustPromptHeight = PromptFieldContent?.Count == 1 ? 120 : AdjustPromptHeight;
 					// Under 600 wide, prompts stack one per row at 120 each.

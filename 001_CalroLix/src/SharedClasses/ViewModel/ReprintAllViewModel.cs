@@ -406,19 +406,21 @@ namespace SharedClasses.ViewModel
             {
                 if (reprintLists != null)
                 {
+                    // The list is read again, since an earlier switch to secondary names overwrote
+                    // the primary names in place.
+                    reprintLists = ReprintDataSource.GetReprintItems(0, SelectedDescription);
                     foreach (var reprint in reprintLists)
                     {
                         // The secondary name overwrites PrimaryDescription in place, falling back
-                        // when it is blank. Choosing 0 keeps whatever is there, so switching back
-                        // to primary does not restore the original names until the list is
-                        // reloaded from the data source.
+                        // when it is blank. Choosing 0 keeps the primary name.
                         reprint.PrimaryDescription = SelectedDescription == 0 ? reprint.PrimaryDescription : string.IsNullOrWhiteSpace(reprint.SecondaryDescription)
                                                           ? reprint.PrimaryDescription : reprint.SecondaryDescription;
                     }
 
-                    // The list is re-sorted by the displayed name and shows every category,
-                    // whatever filter or search was active.
-                    BuildReprintList(reprintLists.OrderBy(n => n.PrimaryDescription).ToList());
+                    // The list is re-sorted by the displayed name, keeping the category filter and
+                    // any search of three or more characters.
+                    reprintLists = reprintLists.OrderBy(n => n.PrimaryDescription).ToList();
+                    Search(searchTerm?.Length < 3 ? null : searchTerm);
                 }
             }
             catch (Exception)

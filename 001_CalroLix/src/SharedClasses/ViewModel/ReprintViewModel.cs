@@ -333,10 +333,15 @@ namespace SharedClasses.ViewModel
                 // Logging happens only if printing did not throw.
                 await LogLabelHistory(generatedZplData).ConfigureAwait(false);
             }
+            catch (Exception ex)
+            {
+                // The command does not await this task, so a failure is shown here.
+                TrackEvent.TrackThisError(ex, "ExecutePrint");
+                await Device.InvokeOnMainThreadAsync(async () => await Application.Current.MainPage.DisplayAlert(AppResources.printAlert, "Unable to Print - " + ex.Message, "Ok"));
+            }
             finally
             {
-                // The page is left whether printing succeeds or fails, and any exception is still
-                // rethrown after this runs.
+                // The page is left whether printing succeeds or fails.
                 await NavService.GoBack();
             }
         }

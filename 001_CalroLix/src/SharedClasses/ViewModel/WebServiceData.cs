@@ -429,8 +429,9 @@ namespace SharedClasses.ViewModel
             try
             {
                 // Drop-and-recreate replaces the whole table, so rows absent from the new list are
-                // removed. A list of 3 items leaves exactly those 3 rows.
-                if (data != null && data.Any())
+                // removed. A list of 3 items leaves exactly those 3 rows. A list holding only the
+                // null of a failed call, as for settings or location, keeps the stored rows.
+                if (data != null && data.Any(d => d != null))
                 {
                     await DBManager.Instance.DropCreateTableOneByOneAsync<T>();
                     await DBManager.Instance.SaveAllAsync(data);
