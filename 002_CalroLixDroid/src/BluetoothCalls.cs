@@ -309,18 +309,18 @@ namespace CalroLix.Droid
             }
             catch (Exception ex)
             {
-                // Retries once, and only when OpenBt marked a socket error; the flag is cleared
-                // first so the retry cannot loop on the same condition. Any other error is shown.
+                // Every error is tracked. Retries once, and only when OpenBt marked a socket error;
+                // the flag is cleared first so the retry cannot loop on the same condition. Any
+                // other error is shown.
+                TrackEvent.TrackThisError(ex);
                 if (_isSocketError)
                 {
-                    TrackEvent.TrackThisError(ex);
                     ShowAlert("print batch socket error: " + ex.Message);
                     _isSocketError = false;
                     PrintBatch(labelData, ps, isClose, labelcount);
                 }
                 else
                 {
-                    TrackEvent.TrackThisError(ex);
                     ShowAlert("print batch error: " + ex.Message);
                 }
             }

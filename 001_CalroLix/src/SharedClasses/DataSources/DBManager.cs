@@ -25,8 +25,6 @@ namespace SharedClasses.DataSources
         /// </summary>
         private static readonly object objLock = new object();
 
-        private int resultCount;
-
         #region Semaphores
 
         /// <summary>
@@ -260,7 +258,7 @@ namespace SharedClasses.DataSources
             {
                 // The table is dropped before it is recreated, so every row in it is lost even
                 // when the schema has not changed.
-                resultCount = await connection.DropTableAsync<TBL>();
+                _ = await connection.DropTableAsync<TBL>();
                 _ = await connection.CreateTableAsync<TBL>();
             }
             catch (Exception)

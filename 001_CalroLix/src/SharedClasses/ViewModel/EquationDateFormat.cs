@@ -169,7 +169,6 @@ namespace SharedClasses.ViewModel
         {
             DateTime now = DateTime.Now;
             now = now.AddDays(offset.Value);
-            now = DateTime.ParseExact(now.ToString(dateTimeFormat, CultureInfo.CurrentCulture), dateTimeFormat, CultureInfo.CurrentCulture);
             return now.ToString(dateTimeFormat, CultureInfo.CurrentCulture);
         }
 
