@@ -1,14 +1,15 @@
 using SharedClasses.Utilities;
 using SharedClasses.ViewModel;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace CalroLix.LiteViews
 {
-[global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-public partial class LiteLabelView : global::Xamarin.Forms.ContentPage {
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class LiteLabelView : ContentPage {
     
     public LiteLabelView() {
-        this.InitializeComponent();
+        InitializeComponent();
         NavigationPage.SetHasNavigationBar(this, false);
         BindingContext = new LabelViewModel(DependencyService.Get<CalroLix.Interfaces.INavService>());
     }
@@ -17,7 +18,7 @@ public partial class LiteLabelView : global::Xamarin.Forms.ContentPage {
     {
         base.OnAppearing();
 
-        var vm = this.BindingContext as LabelViewModel;
+        var vm = BindingContext as LabelViewModel;
 
         if (vm != null)
         {
@@ -35,7 +36,7 @@ public partial class LiteLabelView : global::Xamarin.Forms.ContentPage {
     {
         base.OnDisappearing();
 
-        var vm = this.BindingContext as LabelViewModel;
+        var vm = BindingContext as LabelViewModel;
 
         if (vm != null)
         {
