@@ -41,8 +41,7 @@ namespace CalroLix.DataSources
             {
                 if (conn.GetTableInfo("AccountLocation").Any())
                 {
-                    var ss = conn.Table<AccountLocation>().FirstOrDefault();
-                    return ss;
+                    return conn.Table<AccountLocation>().FirstOrDefault();
                 }
              
                 return null;

@@ -209,8 +209,7 @@ namespace CalroLix.DataSources
             using (var conn = new SQLiteConnection(DBConnections.DbPath, true))
             {
                
-				var utility = conn.Table<UserLogin>().Where(r => r.Username.ToUpper() == pValue.ToUpper()).FirstOrDefault();
-				return utility;
+				return conn.Table<UserLogin>().Where(r => r.Username.ToUpper() == pValue.ToUpper()).FirstOrDefault();
                 
             }
 

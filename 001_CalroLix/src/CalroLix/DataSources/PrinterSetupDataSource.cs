@@ -235,9 +235,7 @@ namespace CalroLix.DataSources
 						  " inner join LabelType d on a.LabelTypeID = d.LabelTypeID" +
 						  " inner join LabelTemplate e on a.LabelTemplateID = e.LabelTemplateID where IsActive = ?";
 
-				PrinterSetupDisplay psdn = await DBManager.Instance.FindAsyncWithQuery<PrinterSetupDisplay>(printerQuery,1);
-
-				return psdn;
+				return await DBManager.Instance.FindAsyncWithQuery<PrinterSetupDisplay>(printerQuery,1);
             }
             catch (Exception)
             {

@@ -38,8 +38,7 @@ namespace CalroLix.DataSources
                 {
                     if (conn.GetTableInfo("UserInfo").Any())
                     {
-                        var result = conn.Table<UserInfo>().FirstOrDefault(ui => ui.Key == key);
-                        return result;
+                        return conn.Table<UserInfo>().FirstOrDefault(ui => ui.Key == key);
                     }
 
                 }

@@ -232,11 +232,11 @@ namespace CalroLix.Interfaces
         }
 
         //Register ViewModel and View Name
-        public void RegisterViewMaping<T>(Type viewVodel, Type view)
+        public void RegisterViewMaping<T>(Type viewModel, Type view)
         {
             // The first mapping for a view model wins; later ones for the same type are ignored.
-            if (!_map.TryGetValue(viewVodel, out Type key))
-                _map.Add(viewVodel, view);
+            if (!_map.TryGetValue(viewModel, out Type key))
+                _map.Add(viewModel, view);
         }
 
         //Launch new instance for View and add to pages list

@@ -39,7 +39,7 @@ namespace CalroLix.Pages
 
             // Attaches only when no handler is present, so repeated appearances never stack
             // duplicate ReceivedMessage calls.
-            if (((ViewModel.messaging != null) && (ViewModel.messaging.SendMessage == null)))
+            if (ViewModel.messaging != null && ViewModel.messaging.SendMessage == null)
             {
                 ViewModel.messaging.SendMessage += ViewModel.ReceivedMessage;
 
@@ -59,7 +59,7 @@ namespace CalroLix.Pages
             BindingContextChanged -= LoginPage_BindingContextChanged;
             ViewModel.ErrorsChanged -= ViewModel_ErrorsChanged;
 
-            if (((ViewModel.messaging != null)))
+            if (ViewModel.messaging != null)
             {
                 ViewModel.messaging.SendMessage -= ViewModel.ReceivedMessage;
                 // Cleared to null so the check in OnAppearing sees an empty handler and reattaches

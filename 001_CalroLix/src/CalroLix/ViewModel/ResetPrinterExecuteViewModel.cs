@@ -153,7 +153,7 @@ namespace CalroLix.ViewModel
 
                 // PrinterId 4 picks the first Brother file pair; this branch stands apart from the
                 // chain below, so a later match can still overwrite fileName.
-                if (currentPrinterSetup.PrinterType == PrinterType.Brother && currentPrinterSetup.PrinterId == 4)
+                if (currentPrinterSetup.PrinterType == PrinterType.Brother && currentPrinterSetup.PrinterId == (int)PrinterSizeId.Brother2Inch)
                 {
                     fileName = currentPrinterSetup.IsFirwareUpdate ? cfl.Value.BrotherFirmwareFileName : cfl.Value.BrotherConfigFileName;
                 }
@@ -161,7 +161,7 @@ namespace CalroLix.ViewModel
                 // PrinterId 5 picks the 4-inch Brother files. The else-if means the Zebra check
                 // runs only when this condition is false; a Brother printer with any other id
                 // leaves fileName unset.
-                if (currentPrinterSetup.PrinterType == PrinterType.Brother && currentPrinterSetup.PrinterId == 5)
+                if (currentPrinterSetup.PrinterType == PrinterType.Brother && currentPrinterSetup.PrinterId == (int)PrinterSizeId.Brother4Inch)
                 {
                     fileName = currentPrinterSetup.IsFirwareUpdate ? cfl.Value.Brother4FirmwareFileName : cfl.Value.Brother4InchConfigFileName;
                 }
@@ -273,7 +273,7 @@ namespace CalroLix.ViewModel
             {
                 // PrinterIds 4 and 5 send the firmware file chosen in Init. Any other Brother id
                 // skips straight to the delay and closes the page without sending anything.
-                if(currentPrinterSetup.PrinterId == 4 || currentPrinterSetup.PrinterId == 5)  // TD - 2120
+                if(currentPrinterSetup.PrinterId == (int)PrinterSizeId.Brother2Inch || currentPrinterSetup.PrinterId == (int)PrinterSizeId.Brother4Inch)  // TD - 2120
                 {
                     // A 2000 ms pause runs before the firmware transfer starts.
                     await Task.Delay(2000).ConfigureAwait(true);

@@ -181,7 +181,7 @@ namespace CalroLix.ViewModel
                     case PrinterType.Brother:
                         // PrinterId 5 is the 4-inch Brother and gets its own image; every other
                         // Brother id uses the generic one.
-                        printer.ImageSource = printer.PrinterId == 5 ? "brother4inch.png" : "brother.png";
+                        printer.ImageSource = printer.PrinterId == (int)PrinterSizeId.Brother4Inch ? "brother4inch.png" : "brother.png";
                         printer.ResetButtonVisible = true;
                         printer.FeatureNotAvail = false;
                         break;
@@ -194,7 +194,7 @@ namespace CalroLix.ViewModel
 
                 // Only PrinterId 4 starts checked, and this is reassigned each time the list is
                 // rebuilt.
-                printer.IsChecked = printer.PrinterId == 4 ? true : false;
+                printer.IsChecked = printer.PrinterId == (int)PrinterSizeId.Brother2Inch;
             }
 
             // The list is assigned once, after all entries are mutated, so only one

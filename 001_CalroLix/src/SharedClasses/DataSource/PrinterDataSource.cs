@@ -16,8 +16,7 @@ namespace SharedClasses.DataSource
         {
             using (var conn = new SQLiteConnection(DBConnections.DbPath, true))
             {
-                var read_settings = conn.Table<Printers>().ToList();
-                return read_settings;
+                return conn.Table<Printers>().ToList();
             }
         }
     }

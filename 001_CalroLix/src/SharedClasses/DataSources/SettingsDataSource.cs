@@ -18,9 +18,7 @@ namespace SharedClasses.DataSources
 
         public Settings GetSettings()
         {
-            var queryResponse = dBManager.GetTableData<Settings>();
-
-            return queryResponse; 
+            return dBManager.GetTableData<Settings>();
         }
     }
 }

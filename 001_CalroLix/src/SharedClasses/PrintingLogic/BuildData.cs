@@ -49,10 +49,10 @@ namespace SharedClasses.PrintingLogic
                 {
                     // Printer 5 sizes the bar from 300 DPI dots times label width in inches; the
                     // others use the label type's width.
-                    int printerWidth = printerSetup.PrinterId == 5 ? (bl.numberofDotsPerInchFor300DPIPrinter * bl.LabelWidthInInch) : (int)labelType.LabelWidth;
+                    int printerWidth = printerSetup.PrinterId == (int)PrinterSizeId.Brother4Inch ? (bl.numberofDotsPerInchFor300DPIPrinter * bl.LabelWidthInInch) : (int)labelType.LabelWidth;
                     if (printerSetup.PrinterType == PrinterType.Brother && labelType.LabelTypeId == 6)
                     {
-                        printerWidth = printerSetup.PrinterId == 5 ? (int)labelType.LabelWidth - 16 : (int)labelType.LabelWidth - 26;
+                        printerWidth = printerSetup.PrinterId == (int)PrinterSizeId.Brother4Inch ? (int)labelType.LabelWidth - 16 : (int)labelType.LabelWidth - 26;
                     }
                     // Width and height are passed swapped here because the bar is drawn sideways
                     // and then rotated for unrotated labels.
@@ -155,7 +155,7 @@ namespace SharedClasses.PrintingLogic
                 StringBuilder strToGenerateZPLData = new StringBuilder();
                 strToGenerateZPLData.Append("~SD").Append(print_Contrast);
                 strToGenerateZPLData.Append("^XA");
-                if (printerSetup.PrinterId == 4)
+                if (printerSetup.PrinterId == (int)PrinterSizeId.Brother2Inch)
                 {
                     strToGenerateZPLData.Append("^LL").Append(bmp_h);
                     // For printer 4, a bitmap width of 400 with amplification 1 gives ^PW
@@ -164,7 +164,7 @@ namespace SharedClasses.PrintingLogic
                     strToGenerateZPLData.Append("^LH").Append(offSet).Append(",").Append(0);
                     strToGenerateZPLData.Append("^LT").Append(vOffset);
                 }
-                else if (printerSetup.PrinterId == 5)
+                else if (printerSetup.PrinterId == (int)PrinterSizeId.Brother4Inch)
                 {
                     // Length and width in dots for printer 5: e.g. 300 dots per inch × 2 inches =
                     // 600.
@@ -187,7 +187,7 @@ namespace SharedClasses.PrintingLogic
                 {
                     // Nutrition labels get a box inset from the edges: 10 dots narrower and 20
                     // dots shorter than the label.
-                    if (printerSetup.PrinterId == 5)
+                    if (printerSetup.PrinterId == (int)PrinterSizeId.Brother4Inch)
                     {
                         strToGenerateZPLData.Append("^FO").Append(11).Append(',').Append(5).Append(" ^GB").Append((bl.numberofDotsPerInchFor300DPIPrinter * bl.LabelWidthInInch) - 10).Append(',').Append((bl.numberofDotsPerInchFor300DPIPrinter * bl.LabelHeightInInch) - 20).Append(",3 ")
                            .Append(" ^FS ");
@@ -224,7 +224,7 @@ namespace SharedClasses.PrintingLogic
                 // dots up on printer 5 and 34 on the others.
                 if (printerSetup.PrinterType.Equals(PrinterType.Brother) && labelType.LabelHeight > 203 && labelType.LabelTypeId != 6)
                 {
-                    if (printerSetup.PrinterId == 5)
+                    if (printerSetup.PrinterId == (int)PrinterSizeId.Brother4Inch)
                     {
                         int xOffset = (bl.LabelHeightInInch * bl.numberofDotsPerInchFor300DPIPrinter) - 43;
                         strToGenerateZPLData.Append("^FO10," + xOffset + "^FH\\^FD" + "\\09" + "^FS"); //***Text***/            

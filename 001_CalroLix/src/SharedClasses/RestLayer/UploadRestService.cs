@@ -62,8 +62,7 @@ namespace SharedClasses.RestLayer
                 var response = await _httpClient.SendAsync(payload).ConfigureAwait(false);
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    var restResult = await this.DeserializeToObject<RestResult>(response.Content).ConfigureAwait(false);
-                    return restResult;
+                    return await DeserializeToObject<RestResult>(response.Content).ConfigureAwait(false);
                 }
                 // A rejected login gets its own result with HttpStatusCode 401, so callers can
                 // tell it apart from other failures.

@@ -123,7 +123,6 @@ namespace SharedClasses.Utilities
 
         public static PrinterType GetPrinterType(this PrinterSetup printer)
         {
-            var s = printer;
             // Names are checked for "TD" first, so a name with both "TD" and "SLP" counts as
             // Brother; any other name counts as Zebra.
             if (printer.PrinterName.IndexOf("TD", StringComparison.OrdinalIgnoreCase) >= 0)
@@ -141,10 +140,9 @@ namespace SharedClasses.Utilities
 
         public static PrinterDpi GetPrinterDpi(this PrinterSetup printer)
         {
-            var s = printer;
             // Uses the PrinterType property, not GetPrinterType, so it needs that property set
             // first.
-            if (printer.PrinterType == PrinterType.Brother && s.PrinterId == 5)
+            if (printer.PrinterType == PrinterType.Brother && printer.PrinterId == (int)PrinterSizeId.Brother4Inch)
             {
                 return PrinterDpi.Brother4Inches;
             }

@@ -241,7 +241,7 @@ namespace SharedClasses.ViewModel
                 case PrinterType.Brother:
                     // For Brother printer IDs 4 and 5, media types not listed in these inner
                     // switches, or no media type found, leave Min and Max at their previous values.
-                    if (selectedPrinterSetup.PrinterId == 4)
+                    if (selectedPrinterSetup.PrinterId == (int)PrinterSizeId.Brother2Inch)
                     {
                         switch ((Utilities.MediaType?)GetSelectedMediaType?.MediaTypeId)
                         {
@@ -259,7 +259,7 @@ namespace SharedClasses.ViewModel
                                 break;
                         }
                     }
-                    else if (selectedPrinterSetup.PrinterId == 5)
+                    else if (selectedPrinterSetup.PrinterId == (int)PrinterSizeId.Brother4Inch)
                     {
                         switch ((Utilities.MediaType?)GetSelectedMediaType?.MediaTypeId)
                         {
@@ -343,7 +343,7 @@ namespace SharedClasses.ViewModel
 
                         var _objBluetooth = DependencyService.Get<IBluetoothCall>();
                         var currentPrinter = SelectedPrinterSetup;
-                        byte[] bytes = await Extensions.GetByteArrayFromResourceFile(SelectedPrinterSetup, SelectedPrinterSetup.PrinterId == 4 ? "RebootCommand.bin" : "RebootCommand.bin");
+                        byte[] bytes = await Extensions.GetByteArrayFromResourceFile(SelectedPrinterSetup, "RebootCommand.bin");
 
                         await _objBluetooth.RebootPrinter(currentPrinter, bytes);
                     }
@@ -501,7 +501,7 @@ namespace SharedClasses.ViewModel
                 var specialChars = new SpecialCharacters();
                 var dispFinalImgStr = ecosource;
 
-                if (selectedPrinterSetup.PrinterId == 5)
+                if (selectedPrinterSetup.PrinterId == (int)PrinterSizeId.Brother4Inch)
                 {
                     dispFinalImgStr = dispFinalImgStr + $"~SD15 ^XA " +
                                       $"^LL300" +
@@ -513,7 +513,7 @@ namespace SharedClasses.ViewModel
                                       $"^FO37,135^XGR:DOW.GRF,1,1^FS" +
                                       $"^PQ1^XZ ";
                 }
-                else if (selectedPrinterSetup.PrinterId == 4)
+                else if (selectedPrinterSetup.PrinterId == (int)PrinterSizeId.Brother2Inch)
                 {
                     dispFinalImgStr = dispFinalImgStr + $"~SD15 ^XA " +
                                       $"^LL200" +
@@ -566,7 +566,7 @@ namespace SharedClasses.ViewModel
                 var currentPrinter = SelectedPrinterSetup;
                 // Printer ID 4 uses "GetMediaSettingsCommand.bin". Every other Brother model uses
                 // the "TD4D_" file.
-                byte[] bytes = await Extensions.GetByteArrayFromResourceFile(SelectedPrinterSetup, selectedPrinterSetup.PrinterId==4 ?"GetMediaSettingsCommand.bin": "TD4D_GetMediaSettingsCommand.bin");
+                byte[] bytes = await Extensions.GetByteArrayFromResourceFile(SelectedPrinterSetup, selectedPrinterSetup.PrinterId == (int)PrinterSizeId.Brother2Inch ? "GetMediaSettingsCommand.bin": "TD4D_GetMediaSettingsCommand.bin");
 
                 // The printer's reply is passed to CheckSumPrinterMediaSettings in the callback.
                 await _objBluetooth.GetPrinterConfigMediaStatus(currentPrinter, bytes, async (obj, ps, bt) => { await PrinterConfigurationServices.Instance.CheckSumPrinterMediaSettings(obj, ps, bt); }, true);

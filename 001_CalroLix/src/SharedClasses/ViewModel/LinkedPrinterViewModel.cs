@@ -87,7 +87,7 @@ namespace SharedClasses.ViewModel
                     {
                         // When the printer list is the navigation root, as on first setup, the
                         // main page replaces the root; otherwise it is pushed on top.
-                        if (((Application.Current.MainPage as NavigationPage).RootPage).GetType().Equals(typeof(LinkedPrinterPage)))
+                        if ((Application.Current.MainPage as NavigationPage).RootPage.GetType().Equals(typeof(LinkedPrinterPage)))
                         {
                             await this.NavService.SetMainPage<MainPageViewModel>().ConfigureAwait(false);
                         }

@@ -611,7 +611,7 @@ namespace SharedClasses.ViewModel
         {
             // PrinterId 5 and 4 choose the Brother file names. Any other printer, including any
             // other Brother id, gets the Zebra file name.
-            if (printer.PrinterType == PrinterType.Brother && printer.PrinterId== 5)
+            if (printer.PrinterType == PrinterType.Brother && printer.PrinterId == (int)PrinterSizeId.Brother4Inch)
             {
                 if (!printer.IsFirwareUpdate)
                 {
@@ -621,7 +621,7 @@ namespace SharedClasses.ViewModel
                 return cfl.Value.Brother4FirmwareFileName;
             }
 
-            if (printer.PrinterType == PrinterType.Brother && printer.PrinterId == 4)
+            if (printer.PrinterType == PrinterType.Brother && printer.PrinterId == (int)PrinterSizeId.Brother2Inch)
             {
                 if (!printer.IsFirwareUpdate)
                 {
@@ -642,7 +642,7 @@ namespace SharedClasses.ViewModel
                 // PrinterId 4 sends the GetMediaSettingsCommand file. Every other id sends the
                 // TD4D one.
                 await DependencyService.Get<IBluetoothCall>().GetPrinterConfigMediaStatus(ps,
-                    ps.PrinterId == 4  
+                    ps.PrinterId == (int)PrinterSizeId.Brother2Inch
                         ? await ps.GetByteArrayFromResourceFile("GetMediaSettingsCommand.bin")
                         : await ps.GetByteArrayFromResourceFile("TD4D_GetMediaSettingsCommand.bin"),
                     async (obj, printer, bytes) =>
