@@ -134,7 +134,6 @@ namespace CalroLix.Controls
             if (bindable is null || newValue is null) return;
 
             CustomAccordion sender = (CustomAccordion)bindable;
-            bool newBool = (bool)newValue;
 
             if (!sender.IsOpen)
             {

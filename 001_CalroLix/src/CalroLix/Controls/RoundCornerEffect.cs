@@ -174,22 +174,22 @@ namespace CalroLix.Controls
 
        public static bool GetBottomLeft(BindableObject view)
        {
-           return (view == null) ? false : (bool)view.GetValue(BottomLeftProperty);
+           return view != null && (bool)view.GetValue(BottomLeftProperty);
        }
 
        public static bool GetBottomRight(BindableObject view)
        {
-           return (view == null) ? false : (bool)view.GetValue(BottomRightProperty);
+           return view != null && (bool)view.GetValue(BottomRightProperty);
        }
 
        public static bool GetTopRight(BindableObject view)
        {
-           return (view == null) ? false : (bool)view.GetValue(TopRightProperty);
+           return view != null && (bool)view.GetValue(TopRightProperty);
        }
 
        public static bool GetTopLeft(BindableObject view)
        {
-           return (view == null) ? false : (bool)view.GetValue(TopLeftProperty);
+           return view != null && (bool)view.GetValue(TopLeftProperty);
        }
        /// <summary>
        /// Only the top-left corner has a setter here. The other corners are read through getters

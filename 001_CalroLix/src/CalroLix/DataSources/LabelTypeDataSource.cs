@@ -17,7 +17,7 @@ namespace CalroLix.DataSources
         /// Takes the first row of the LabelType table; when the table is empty, FirstOrDefault
         /// returns null and dereferencing it throws.
         /// </summary>
-        public static int GetDefaultLabelTypeID => (int)getAllLabelType().FirstOrDefault().LabelTypeId;
+        public static int GetDefaultLabelTypeID => getAllLabelType().FirstOrDefault().LabelTypeId;
         public static List<LabelType> getAllLabelType()
         {
             try

@@ -23,9 +23,8 @@ namespace CalroLix.DataSources
 
 		public  static  int AddLocation(AccountLocation location, string dbPath)
 		{
-            var returnId = 0;
             using var conn = new SQLiteConnection(dbPath, true);
-            returnId = conn.Insert(location);
+            var returnId = conn.Insert(location);
 
 			conn.Close();
 			return returnId;

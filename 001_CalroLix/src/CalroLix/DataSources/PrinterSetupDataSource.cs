@@ -127,20 +127,18 @@ namespace CalroLix.DataSources
                 return retVal;
             }
 
-            int rowsAffected = 0;
-
             using (SQLiteConnection db = new SQLiteConnection(DBConnections.DbPath))
             {
                 // An empty table info result means the PrinterSetup table does not exist yet, so
                 // nothing is inserted.
                 bool isMigrated = db.GetTableInfo("PrinterSetup").Any();
 
-                if (isMigrated == false)
+                if (!isMigrated)
                 {
                     return "";
                 }
 
-                rowsAffected = db.InsertAll(psds, "OR REPLACE", true);
+                int rowsAffected = db.InsertAll(psds, "OR REPLACE", true);
                 retVal = "Printers Added: " + rowsAffected;
             }
 

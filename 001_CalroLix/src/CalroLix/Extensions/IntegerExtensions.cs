@@ -11,7 +11,7 @@ namespace CalroLix.Extensions
         {
             // A null or empty string gives null, while any other text that is not a number gives
             // 0.
-            return string.IsNullOrEmpty(value) ? (int?)null : value.ParseInt();
+            return string.IsNullOrEmpty(value) ? null : value.ParseInt();
         }
     }
 }

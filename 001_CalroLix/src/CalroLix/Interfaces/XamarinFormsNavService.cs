@@ -235,7 +235,7 @@ namespace CalroLix.Interfaces
         public void RegisterViewMaping<T>(Type viewModel, Type view)
         {
             // The first mapping for a view model wins; later ones for the same type are ignored.
-            if (!_map.TryGetValue(viewModel, out Type key))
+            if (!_map.TryGetValue(viewModel, out _))
                 _map.Add(viewModel, view);
         }
 

@@ -37,7 +37,7 @@ namespace CalroLix.Pages
         {
             // Only a List<string> counts; any other error collection type reads as no errors.
             var errors = ViewModel.GetErrors(e.PropertyName) as System.Collections.Generic.List<String>;
-            bool hasErrors = errors != null ? errors.Any() : false;
+            bool hasErrors = errors != null && errors.Any();
 
             if (e.PropertyName == "LocationEntryText")
             {

@@ -74,10 +74,8 @@ namespace SharedClasses.DataSources
 
         public static List<LabelHistory> GetLabelHistoryList()
         {
-            List<LabelHistory> labelHistory = new List<LabelHistory>();
             using var connection = new SQLite.SQLiteConnection(DBConnections.DbPath);
-            labelHistory = connection.Table<LabelHistory>().ToList();
-            return labelHistory;
+            return connection.Table<LabelHistory>().ToList();
         }
 
         public static async Task<List<LabelHistory>> AnyLabelHistoryToUpload()

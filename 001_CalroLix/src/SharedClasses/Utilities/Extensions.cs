@@ -63,7 +63,7 @@ namespace SharedClasses.Utilities
             value = value.TrimStart('0');
             // Removes only the last character when any character is not a digit, e.g. "12a" gives
             // "12"; "1a2" gives "1a".
-            return value.ToCharArray().All(x => char.IsDigit(x)) == false ? value.Remove(value.Length - 1) : value;
+            return !value.ToCharArray().All(x => char.IsDigit(x)) ? value.Remove(value.Length - 1) : value;
         }
 
         /// <summary>

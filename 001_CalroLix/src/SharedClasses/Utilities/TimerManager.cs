@@ -37,7 +37,6 @@ namespace SharedClasses.Utilities
         {
             get
             {
-                var i = instance.IsValueCreated;
                 return instance.Value;
             }
         }

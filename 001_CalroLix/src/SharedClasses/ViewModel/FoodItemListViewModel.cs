@@ -90,10 +90,6 @@ namespace SharedClasses.ViewModel
         private void ToggledRow(object obj)
         {
             FoodItemList fil = (FoodItemList)obj;
-            if (fil == null)
-            {
-                fil = (FoodItemList)null;
-            }
             // Saving runs on a background thread; the item passed in is captured for that work.
             Task.Run(() =>
             {

@@ -417,7 +417,7 @@ namespace SharedClasses.ViewModel
 							LocationCode = locationCode,
 							Password = password,
 							Username = userID,
-							LoginWithLocationCodeOnlyIsValid = (AppSettings.Settings != null && AppSettings.Settings.AutoLogIn && AppSettings.Settings.AutoLogIn) ? true : false
+							LoginWithLocationCodeOnlyIsValid = AppSettings.Settings != null && AppSettings.Settings.AutoLogIn
 						};
 						var login = await _logindataSource.Value.ExecuteLogin(user);
 						if (login is not null)
