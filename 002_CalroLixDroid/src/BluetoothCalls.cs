@@ -49,7 +49,7 @@ namespace CalroLix.Droid
 
         public Action InvokeNextLabelToPrint { get; set; }
 
-        private bool isReceiveredRegistered;
+        private bool isReceiverRegistered;
 
         private BluetoothAdapter mBluetoothAdapter;
         /// <summary>
@@ -128,7 +128,7 @@ namespace CalroLix.Droid
                         _paired.Add(ps);
                     }
 
-                    return await Task.FromResult(_paired);
+                    return _paired;
                 }
             }
             catch (Exception ex)
@@ -299,8 +299,8 @@ namespace CalroLix.Droid
                     _ = Task.Run(() => OpenBt(true)).GetAwaiter().GetResult();
                 }
 
-                var recieptBytes = Encoding.UTF8.GetBytes(sb.ToString());
-                mmOutputStream.Write(recieptBytes, 0, recieptBytes.Length);
+                var labelBytes = Encoding.UTF8.GetBytes(sb.ToString());
+                mmOutputStream.Write(labelBytes, 0, labelBytes.Length);
 
                 // Blocks the calling thread for 1.8 s per label, e.g. 25 labels give 45 s.
                 var waitTime = 1800 * labelcount;
@@ -476,10 +476,10 @@ namespace CalroLix.Droid
 
                                 if (socket.IsConnected)
                                 {
-                                    var recieptBytes = Encoding.UTF8.GetBytes(labelData);
+                                    var labelBytes = Encoding.UTF8.GetBytes(labelData);
                                     if (socket.OutputStream != null)
                                     {
-                                        await socket.OutputStream.WriteAsync(recieptBytes, 0, recieptBytes.Length);
+                                        await socket.OutputStream.WriteAsync(labelBytes, 0, labelBytes.Length);
                                         await socket.OutputStream.FlushAsync();
                                     }
                                 }
@@ -510,8 +510,8 @@ namespace CalroLix.Droid
             {
                 if (my_uuid != null)
                 {
-                    var recieptBytes = Encoding.UTF8.GetBytes(printCopy);
-                    await mmOutputStream.WriteAsync(recieptBytes, 0, recieptBytes.Length);
+                    var labelBytes = Encoding.UTF8.GetBytes(printCopy);
+                    await mmOutputStream.WriteAsync(labelBytes, 0, labelBytes.Length);
                     await mmOutputStream.FlushAsync();
                 }
             }
@@ -656,13 +656,12 @@ namespace CalroLix.Droid
         /// <summary>
         /// Closes the connection
         /// </summary>
-        /// <param name="conntectedObject"></param>
-        private void close(IDisposable conntectedObject)
+        /// <param name="connectedObject"></param>
+        private void close(IDisposable connectedObject)
         {
-            if (conntectedObject != null)
+            if (connectedObject != null)
             {
-                conntectedObject.Dispose();
-                conntectedObject = null;
+                connectedObject.Dispose();
             }
         }
 
@@ -693,7 +692,6 @@ namespace CalroLix.Droid
         /// <param name="pValue"></param>
         private void SaveBluetoothStatus(string pValue)
         {
-            var op = new UserInfoDataSource();
             try
             {
                 var item = new UserInfo() { Key = "Bluetooth", Value = pValue };
@@ -764,7 +762,7 @@ namespace CalroLix.Droid
             try
             {
                 // The flag prevents a double registration, which would need two unregisters.
-                if (isReceiveredRegistered)
+                if (isReceiverRegistered)
                     return;
 
                 var filter = new IntentFilter();
@@ -782,7 +780,7 @@ namespace CalroLix.Droid
 
                 context.RegisterReceiver(receiver, filter);
 
-                isReceiveredRegistered = true;
+                isReceiverRegistered = true;
             }
             catch (Exception ex)
             {
@@ -798,12 +796,12 @@ namespace CalroLix.Droid
         {
             try
             {
-                if (!isReceiveredRegistered)
+                if (!isReceiverRegistered)
                     return;
 
                 context.UnregisterReceiver(receiver);
 
-                isReceiveredRegistered = false;
+                isReceiverRegistered = false;
             }
             catch (Exception ex)
             {

@@ -20,18 +20,12 @@ namespace CalroLix.Droid
         /// </summary>
         public AccountLocation ImportData()
         {
-            var fileContents = "";
-
             try
             {
-                fileContents = File.ReadAllText(_filepath);
-                var jsonData = JsonConvert.DeserializeObject<AccountLocation>(fileContents);
-                return jsonData;
+                return JsonConvert.DeserializeObject<AccountLocation>(File.ReadAllText(_filepath));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var error = ex.Message;
-                
             }
 
             return null;

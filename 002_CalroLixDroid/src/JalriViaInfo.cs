@@ -47,11 +47,6 @@ namespace CalroLix.Droid
                     lteCellInfo.SimSerialNumber = cellInfoInstance.SimSerialNumber;
                     lteCellInfo.SubscriberId = cellInfoInstance.SubscriberId;
                     lteCellInfo.DeviceId = cellInfoInstance.GetImei(0);
-                    
-
-                    var deviceInfo = new UserInfo();
-                    deviceInfo.Key = "DeviceId";
-                    deviceInfo.Value = cellInfoInstance.GetImei(0);
 
                     return JsonConvert.SerializeObject(lteCellInfo);
                 }
@@ -97,9 +92,6 @@ namespace CalroLix.Droid
                 {
                     id = telephonyManager.GetDeviceId(0);
                 }
-                var deviceInfo = new UserInfo();
-                deviceInfo.Key = "DeviceId";
-                deviceInfo.Value = id;
             }
             catch (Exception ex )
             {

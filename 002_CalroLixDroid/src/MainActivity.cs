@@ -9,6 +9,7 @@ using Android.Util;
 using AndroidX.Core.Content;
 using FFImageLoading.Forms.Platform;
 using CalroLix.Interfaces;
+using SharedClasses.Utilities;
 using System;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
@@ -70,10 +71,9 @@ namespace CalroLix.Droid
                 // return in GetDeviceId.
                 if ((int)Android.OS.Build.VERSION.SdkInt <= 26)
                 {
-                    // ValidatePermissions is started without being awaited; wrapping it in
-                    // Task.FromResult does not wait for it, so exceptions inside it are handled
-                    // there.
-                    var result = Task.FromResult(pl.ValidatePermissions());
+                    // ValidatePermissions is started without being awaited, so exceptions inside it
+                    // are handled there.
+                    _ = pl.ValidatePermissions();
                 }
             }
             catch (Exception)
@@ -117,9 +117,7 @@ namespace CalroLix.Droid
             activityManager.GetMemoryInfo(mInfo);
             // Converts bytes to whole gibibytes, e.g. 3,900,000,000 bytes is about 3.63 and rounds
             // to 4.
-            double totalMemory = Math.Round(mInfo.TotalMem / 1073741824.0);
-
-            return totalMemory;
+            return Math.Round(mInfo.TotalMem / MemoryUnits.GB);
         }
 
         public override void OnUserInteraction()

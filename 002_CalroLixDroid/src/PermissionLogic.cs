@@ -13,27 +13,27 @@ namespace CalroLix.Droid
 {
     public class PermissionLogic : IPermissionLogic
     {
-        static readonly string[] LocationPermissions = new string[]
+        static readonly string[] PhonePermissions = new string[]
        {
             Manifest.Permission.ReadPhoneState,
             Manifest.Permission.ReadPrivilegedPhoneState
        };
 
         #region phone permission
-        const int LocationPermissionsRequestCode = 1000;
+        const int PhonePermissionsRequestCode = 1000;
         /// <summary>
         /// With one status in the array, the result is true only when phone permission is Granted.
         /// </summary>
         public async Task<bool> PermissionsCheck()
         {
-            var chkLocationPermission = await Permissions.CheckStatusAsync<Permissions.Phone>();
-            var permissionsCheck = new[] { chkLocationPermission };
+            var phonePermission = await Permissions.CheckStatusAsync<Permissions.Phone>();
+            var permissionsCheck = new[] { phonePermission };
 
             var result = false; // set default to fail.
 
-            foreach (var results in permissionsCheck)
+            foreach (var status in permissionsCheck)
             {
-                if (results == PermissionStatus.Granted)
+                if (status == PermissionStatus.Granted)
                 {
                     result = true;
                 }
@@ -87,7 +87,7 @@ namespace CalroLix.Droid
         public async Task MakePermissionRequest()
         {
             // The request code 1000 comes back in MainActivity.OnRequestPermissionsResult.
-            ActivityCompat.RequestPermissions(MainActivity.Instance, LocationPermissions, LocationPermissionsRequestCode);
+            ActivityCompat.RequestPermissions(MainActivity.Instance, PhonePermissions, PhonePermissionsRequestCode);
         }
 
         public async Task PermissionDeniedClose()
