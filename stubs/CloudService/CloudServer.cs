@@ -1,4 +1,4 @@
-// The cloud service's routes, exactly as the app builds them (SC/WebServices.cs): location check,
+// The cloud service's routes, exactly as the app builds them (SharedClasses/WebServices.cs): location check,
 // login with bearer tokens that expire, each location's data, label history upload, printer and
 // icon files. Data comes from store.json, whose rows link a location to its food item lists, the
 // lists to their items, batches and the items to their prep, nutrition and GNG rows.
