@@ -128,7 +128,7 @@ namespace SharedClasses.Utilities
                 {
                     var userInfo = UserInfoDataSource.GetUserInfo("OfflineMode");
                     // Comparing to "true" lowercased accepts any casing of the stored flag.
-                    if (userInfo != null && userInfo.Value.ToLower() == true.ToString().ToLower())
+                    if (userInfo != null && userInfo.Value.ToLower() == "true")
                     {
                         // Offline mode that was switched on when Modified was set, with 7 allowed
                         // days, expires 7 days later.

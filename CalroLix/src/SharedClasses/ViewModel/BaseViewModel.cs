@@ -277,7 +277,7 @@ namespace SharedClasses.ViewModel
             {
                 var _offlineModeSetting = UserInfoDataSource.GetUserInfo("OfflineMode");
                 // The stored value is compared case-insensitively with "true".
-                if (_offlineModeSetting != null && _offlineModeSetting.Value.ToLower() == true.ToString().ToLower())
+                if (_offlineModeSetting != null && _offlineModeSetting.Value.ToLower() == "true")
                 {
                     // The allowance counts from when the setting was last modified, for example 3
                     // days from Monday 10:00 runs out on Thursday 10:00.
