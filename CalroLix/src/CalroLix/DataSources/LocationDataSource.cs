@@ -81,7 +81,7 @@ namespace CalroLix.DataSources
 		/// Loads every location into memory and filters there, so the match is case-sensitive and
 		/// costs a full table read.
 		/// </summary>
-		public static AccountLocation GetLocation2(string locationCode)
+		public static AccountLocation GetLocation(string locationCode)
 		{
             var conn = new SQLiteConnection(DBConnections.DbPath, true);
 			var location = conn.Table<AccountLocation>().ToList().Where(r => r.LocationCode == locationCode).FirstOrDefault();

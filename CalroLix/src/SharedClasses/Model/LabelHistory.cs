@@ -92,7 +92,7 @@ namespace SharedClasses.Model
         /// Shallow copy: strings are shared, which is harmless since they are immutable; all other
         /// fields are value types.
         /// </summary>
-        internal LabelHistory ShalloCopy()
+        internal LabelHistory ShallowCopy()
         {
             return this.MemberwiseClone() as LabelHistory;
         }

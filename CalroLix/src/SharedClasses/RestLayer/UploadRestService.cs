@@ -39,7 +39,7 @@ namespace SharedClasses.RestLayer
             {
                 // Rows are copied before their image and data are blanked, so the caller's list
                 // keeps its labels intact; only the upload payload is stripped.
-                var tempRows = rows2Upload.ConvertAll(ll => ll.ShalloCopy());
+                var tempRows = rows2Upload.ConvertAll(ll => ll.ShallowCopy());
                 tempRows.ForEach(l =>
                 {
                     l.LabelImage = string.Empty;

@@ -193,7 +193,7 @@ namespace SharedClasses.ViewModel
 
         public Command AddLabelCount => new Command<UIBatchFoodItemModel>(obj => AddLabelCountAction(obj));
         public Command SubtractLabelCount => new Command<UIBatchFoodItemModel>(obj => SubtractLabelCountAction(obj));
-        public Command PrintCommand => new Command(async (obj) => await PrintAction2(obj));
+        public Command PrintCommand => new Command(async (obj) => await PrintAction(obj));
         public Command ThresholdReachedCommand => new Command(ThresholdReachedAction);
         public Command SavePrinterCommand => new Command(async (obj) => await SavePrinter(obj));
 
@@ -511,7 +511,7 @@ namespace SharedClasses.ViewModel
                         batchListToPrint = items.Where(b => b.Quantity > 0).ToList();
                         if (batchListToPrint != null && batchListToPrint.Any())
                         {
-                            await LabelPrintAndroid2(batchListToPrint.ToList()).ConfigureAwait(false);
+                            await LabelPrintAndroid(batchListToPrint.ToList()).ConfigureAwait(false);
                         }
                     }
                 }
@@ -529,7 +529,7 @@ namespace SharedClasses.ViewModel
             });
         }
 
-        private async Task LabelPrintAndroid2(List<UIBatchFoodItemModel> batchFoodItemList, bool isClose = false)
+        private async Task LabelPrintAndroid(List<UIBatchFoodItemModel> batchFoodItemList, bool isClose = false)
         {
             totalPrintQty = 0;
             labelListToPrint.Clear();
@@ -553,7 +553,7 @@ namespace SharedClasses.ViewModel
         List<UIBatchFoodItemModel> batchListToPrint;
         private int labelCountSkip = 0, totalPrintQty = 0;
         private IActivityIndicatorService ind;
-        private async Task PrintAction2(object obj)
+        private async Task PrintAction(object obj)
         {
             // This stops a second print while one is running, and stops printing when every
             // quantity is zero. tappedCount is reset to 0 in InitAsync.
