@@ -109,11 +109,11 @@ namespace CalroLix.ViewModel
                 int height = 190; //is the raw CORE printable Height
 
                 string xx = "Tést ę Prïnt õ";//Test String
-                string str1 = "~SD" + ConverterDensity.ToString();
+                string darknessCommand = "~SD" + ConverterDensity.ToString();
                 var s = new SpecialCharacters();
                 // ^CI28 selects UTF-8 so the accented test characters print. This string is built
                 // but then overwritten below, so only the nutrition label is sent.
-                string PrintString = str1 + converted + "^XA  ^MD" + ConverterDensity.ToString() + "^LH" + ThoeriticalPrintOffset.ToString() +
+                string PrintString = darknessCommand + converted + "^XA  ^MD" + ConverterDensity.ToString() + "^LH" + ThoeriticalPrintOffset.ToString() +
                 ",10^LL200^GB" + width.ToString() + "," + height.ToString() + ",2,B,2^FS^FO10,10^FB0,10,,^CI28^CF0,30^FH^FD" +
                  xx + "\\&^FS^FO10,40^BY2^B8N,30,Y,N^FD" + "1234567\\&" + "^FS^FO110,130,0^BQN,2,2^FDQA,http://labels.example/flex/^FS" +
                  "^FO25,90^XGR:DOW.GRF,1,1^FS^PQ1^XZ ";

@@ -365,7 +365,7 @@ namespace SharedClasses.ViewModel
             await _semaphoreSlimPromt.WaitAsync(1000).ConfigureAwait(false);
             try
             {
-                promptFields1.Clear();
+                promptFieldList.Clear();
                 // Handlers are detached from the old prompt objects before the collection is
                 // replaced, so a prompt never triggers validation twice.
                 UnSubcribedEvents();
@@ -407,11 +407,11 @@ namespace SharedClasses.ViewModel
                     promptFields.LabelElementId = el.LabelElementId;
                     promptFields.LabelTemplateId = el.LabelTemplateId;
                     promptFields.PropertyChanged += PromptFields_PropertyChanged;
-                    promptFields1.Add(promptFields);
+                    promptFieldList.Add(promptFields);
 
                     if (promptFields.IsRequired) { requiredCount++; }
                 }
-                PromptFieldContent = new ObservableCollection<PromptFields>(promptFields1);
+                PromptFieldContent = new ObservableCollection<PromptFields>(promptFieldList);
 
                 if (Device.Idiom == TargetIdiom.Desktop)
                 {
@@ -811,7 +811,7 @@ namespace SharedClasses.ViewModel
         #endregion
 
         private readonly StringBuilder sb = new();
-        List<PromptFields> promptFields1 = new();
+        List<PromptFields> promptFieldList = new();
 
         int ppTime;
 
